@@ -1,0 +1,35 @@
+using DeviceHub.Tasks.WirelessCharger;
+using Common.WirelessCharger;
+using Windows.ApplicationModel.Background;
+using Common.Utils;
+using Windows.Foundation;
+
+namespace DeviceHub.Tasks
+{
+    public sealed partial class BackgroundTaskHelper
+    {
+        /// <summary>
+        /// Replaces any existing "AppUpdateTask" registration with a fresh one, so repeated calls
+        /// leave a single registration.
+        /// </summary>
+        public static void RegisterSoftwareUpdateTask()
+        {
+            // The access request is started but not awaited, so registration below can run before
+            // the user answers.
+            var status = BackgroundExecutionManager.RequestAccessAsync();
+
+            const string appUpdateTaskName = "AppUpdateTask";
+
+            // Unregister task before registering in case it was already registered
+            foreach (var cur in BackgroundTaskRegistration.AllTasks)
+                if (cur.Value.Name == appUpdateTaskName) cur.Value.Unregister(true);
+
+            RegisterGenericAzureTask(appUpdateTaskName, new OemBackgroundTask(), TaskConstants.EXCHANGE_APP_UPDATE_TASK_NAME);
+        }
+
+        public static IAsyncAction RegisterTasksOnLaunchOrUpdate()
+        {
+            return ChargerUtils.RegisterTasksOnLaunchOrUpdate();
+        }
+    }
+}

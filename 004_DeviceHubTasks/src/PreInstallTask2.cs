@@ -1,0 +1,72 @@
+using System;
+using Common.Utils;
+using Windows.ApplicationModel.Background;
+using DeviceHub.ServiceWrapper;
+
+namespace DeviceHub.Tasks
+{
+    /// <summary>
+    /// Runs after install or update: updates data if needed, re-registers tasks, caches USB dock
+    /// version data and records the resulting status.
+    /// </summary>
+    internal sealed class PreInstallTask2 : IBackgroundTask
+    {
+        #region IBackgroundTask implementation
+        private BackgroundTaskDeferral _deferral;
+        private DeviceHub.ServiceUpdater.BackgroundUpdate _updater;
+
+        public async void Run(IBackgroundTaskInstance taskInstance)
+        {
+            const TelemetryEventNames eventName = TelemetryEventNames.BackgroundTaskPreInstall;
+            Common.Utils.Tracer.Trace(">>>", TRACE_ZONE.GENERAL_INFO);
+            using (var telemetry = TelemetryClient.Current)
+            {
+                // Start measure
+                telemetry.WriteStart(eventName);
+
+                // The method is async void, so the deferral keeps the task alive across the awaits
+                // below.
+                _deferral = taskInstance.GetDeferral();
+                _updater = new DeviceHub.ServiceUpdater.BackgroundUpdate();
+
+                // Removing status on update
+                var configManager = new DeviceHubConfig();
+                // Status -1 marks the task as in progress until the final status is written.
+                configManager.SetPreinstallTaskStatus(-1);
+
+                var updateIfRequired = await _updater.UpdateIfNeeded();
+                var updateStatus = updateIfRequired;
+
+                if (updateStatus)
+                {
+                    // Init is needed
+                    telemetry.WriteInfo(TelemetryEventNames.BackgroundTaskPreInstallUpdateNeeded);
+                }
+
+                // Background task registrations are renewed on every install or update.
+                await BackgroundTaskRegistrar.RegisterTasksOnLaunchOrUpdate();
+
+
+                // Pre-populate usb dock info
+                var helper = new UsbDockFirmwareHelper();
+                await helper.ExtractVersionsData();
+
+
+                var serviceManager = new DeviceHubConfig();
+                // The updater status is stored as an integer for the app to read.
+                var taskStatus = (int)_updater.Status;
+                serviceManager.SetPreinstallTaskStatus(taskStatus);
+                Common.Utils.Tracer.Trace("<<<");
+
+                // Stop measure
+                telemetry.WriteStop(eventName, new TelemetryPair<bool, string>(updateStatus, _updater.Status.ToString()));
+
+                // The deferral is completed only on success; an exception skips this line.
+                _deferral.Complete();
+            }
+
+        }
+
+        #endregion IBackgroundTask implementation
+    }
+}

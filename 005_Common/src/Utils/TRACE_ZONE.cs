@@ -1,0 +1,16 @@
+namespace Common.Utils
+{
+    public enum TRACE_ZONE
+    {
+        /// <summary>
+        /// ALL is the zero value and sits first.
+        /// </summary>
+        ALL,
+        BT_DISCOVER,
+        LOCATION,
+        TELEMETRY,
+        NFT,
+        EXCEPTION,
+        ERROR
+    }
+}

@@ -8,6 +8,7 @@ using Windows.Devices.Bluetooth;
 using Windows.Devices.Enumeration;
 using Common.Models;
 using Common.Utils;
+using DeviceHub.ServiceWrapper;
 
 namespace Common.Gatt
 {
@@ -297,7 +298,7 @@ namespace Common.Gatt
             // both results.
             var results = await DeviceInformation.FindAllAsync(BluetoothLEDevice.GetDeviceSelector());
             var devices = results.ToList();
-            var devices2 = await DeviceInformation.FindAllAsync(BluetoothDevice.GetDeviceSelector());
+            var devices2 = await DeviceInformation.FindAllAsync(Windows.Devices.Bluetooth.BluetoothDevice.GetDeviceSelector());
             
             devices.AddRange(devices2.ToList());
             foreach (var device in devices)

@@ -1,6 +1,7 @@
 using Common.Utils;
 using System;
 using System.Collections.Generic;
+using DeviceHub.ServiceWrapper;
 
 namespace Common.Models
 {

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Windows.ApplicationModel.Background;
 using Windows.Storage;
 using Windows.Storage.Streams;
+using DeviceHub.ServiceWrapper;
 
 namespace Common.Models
 {

@@ -6,7 +6,6 @@ namespace Common.TreasureTag
     using Windows.Devices.Bluetooth;
     using Windows.Devices.Bluetooth.GenericAttributeProfile;
     using Common.Utils;
-    using SoReLibWp;
 
     /// <summary>
     /// Registers and removes per-device background tasks; task names start with the device address

@@ -3,18 +3,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using Windows.Graphics.Imaging;
 using Common.Converters;
-using Common.Database;
 using Common.Utils;
-using DeviceHub.ServiceWrapper.Extensions.BluetoothGatt.Generic;
 using Windows.Foundation;
 using Windows.Storage;
-using Windows.Storage.Pickers;
 using Windows.Storage.Streams;
 using Windows.UI;
 using Windows.UI.Xaml.Media.Imaging;
-using Common.Analytics;
-using Common.DeviceController;
-using Common.Resources;
 
 namespace Common.TreasureTag
 {

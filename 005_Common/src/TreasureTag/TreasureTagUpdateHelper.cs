@@ -2,18 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Windows.UI.Xaml;
-using Common.Analytics;
-using Common.Bluetooth;
 using Common.Gatt;
 using Common.Models;
 using Common.TreasureTag.QuietZone;
 using Common.Utils;
-using Windows.Security.Cryptography.DataProtection;
 using Windows.Storage;
-using Common.DeviceController;
-using DeviceHub.ServiceWrapper.Logging;
-using DeviceHub.ServiceWrapper.Matter;
-using DeviceHub.ServiceWrapper.Matter.Common.Commands;
 using Windows.Devices.Enumeration;
 
 namespace Common.TreasureTag

@@ -7,7 +7,6 @@ using Windows.Graphics.Imaging;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI.Core;
-using Common.Controls;
 using DeviceHub.ServiceWrapper;
 
 namespace Common.Utils

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Common.Utils;
+using DeviceHub.ServiceWrapper;
 
 namespace Common.WirelessCharger
 {

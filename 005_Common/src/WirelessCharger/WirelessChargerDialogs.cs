@@ -3,6 +3,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Windows.UI.Popups;
 using Common.Utils;
+using DeviceHub.ServiceWrapper;
 
 namespace Common.WirelessCharger
 {

@@ -1,0 +1,278 @@
+// Stand-in for the phone's native DeviceHub service wrapper (DeviceHub.ServiceWrapper): the RPC channel to the
+// accessory service, its configuration and registry values, file access to the service's folders and its
+// trace log. Files are files under the phone root; registry values are files under <root>/registry; what the
+// service would do to the phone or an accessory prints one line ("rpc: ...") and answers 0, the success code.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DeviceHub.Stubs;
+
+namespace DeviceHub.ServiceWrapper
+{
+    public delegate void DeviceHubEventHandler(string dhEvent);
+
+    public sealed class FileOperationResult
+    {
+        public FileOperationResult(bool success, string content)
+        {
+            Success = success;
+            Content = content;
+        }
+
+        public bool Success { get; }
+
+        public string Content { get; }
+    }
+
+    /// <summary>The service's file access: phone paths mapped under the phone root.</summary>
+    public static class CFileAccess
+    {
+        /// <summary>The names of the files in a folder, ';'-separated; "" when it has none or is missing.</summary>
+        public static FileOperationResult EnumFilesInFolder(string folder)
+        {
+            var local = PhoneRoot.Map(folder);
+            if (!Directory.Exists(local)) return new FileOperationResult(false, string.Empty);
+            var names = Directory.GetFiles(local).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal);
+            return new FileOperationResult(true, string.Join(";", names));
+        }
+
+        public static FileOperationResult ReadFile(string path)
+        {
+            var local = PhoneRoot.Map(path);
+            return File.Exists(local) ? new FileOperationResult(true, File.ReadAllText(local)) : new FileOperationResult(false, string.Empty);
+        }
+
+        public static FileOperationResult WriteFile(string path, string content)
+        {
+            var local = PhoneRoot.Map(path);
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            File.WriteAllText(local, content);
+            return new FileOperationResult(true, string.Empty);
+        }
+
+        public static bool RemoveFile(string path)
+        {
+            var local = PhoneRoot.Map(path);
+            if (!File.Exists(local)) return false;
+            File.Delete(local);
+            return true;
+        }
+
+        public static bool FileOrFolderExists(string path)
+        {
+            var local = PhoneRoot.Map(path);
+            return File.Exists(local) || Directory.Exists(local);
+        }
+
+        public static bool CreateFolder(string path)
+        {
+            Directory.CreateDirectory(PhoneRoot.Map(path));
+            return true;
+        }
+    }
+
+    /// <summary>The native trace log: lines appended to trace.log under the phone root.</summary>
+    public static class TracerS
+    {
+        private static readonly object Lock = new object();
+
+        public static void Trace(string line)
+        {
+            lock (Lock)
+            {
+                File.AppendAllText(Path.Combine(PhoneRoot.Path, "trace.log"), line);
+            }
+        }
+    }
+
+    /// <summary>Registry values: one file per value under root/registry/key path.</summary>
+    internal static class Registry
+    {
+        internal static string FileOf(string key, string name) => Path.Combine(PhoneRoot.Path, "registry", key.Replace('\\', '/'), name);
+
+        internal static string Get(string key, string name)
+        {
+            var file = FileOf(key, name);
+            return File.Exists(file) ? File.ReadAllText(file).Trim() : null;
+        }
+
+        internal static void Set(string key, string name, string value)
+        {
+            var file = FileOf(key, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, value);
+        }
+    }
+
+    /// <summary>The service's configuration and status values, kept in the phone's registry under the root.</summary>
+    public sealed class DeviceHubConfig
+    {
+        internal const string Key = @"SOFTWARE\OEM\Nokia\DeviceHub";
+        private const string AppFolder = @"c:\Data\SharedData\OEM\Public\Nokia\DeviceHub\";
+
+        /// <summary>
+        /// The service's "key=value|..." configuration: the registry value Config when present, else the service's
+        /// folders under the DeviceHub folder that the app names (Helper.AppFolder).
+        /// </summary>
+        public string GetDeviceHubConfig()
+        {
+            return Registry.Get(Key, "Config") ?? string.Join("|",
+                "DhRoot=" + AppFolder,
+                "oemTriggerRoot=" + AppFolder + @"OemTriggers\",
+                "deviceFileRoot=" + AppFolder + @"Devices\",
+                "SvcPath=" + AppFolder + @"Service\",
+                "SvcDll=DeviceHubService.dll",
+                "firmwareRoot=" + AppFolder + @"Firmware\",
+                "appIconRoot=" + AppFolder + @"AppIcons\");
+        }
+
+        /// <summary>Whether the phone runs Windows 10: the registry value IsWin10 (1), else no.</summary>
+        public bool IsWin10()
+        {
+            return Registry.Get(Key, "IsWin10") == "1";
+        }
+
+        public string GetRegistryString(string key, string valueName)
+        {
+            return Registry.Get(key, valueName) ?? string.Empty;
+        }
+
+        public void SetPreinstallTaskStatus(int status)
+        {
+            Registry.Set(Key, "PreinstallTaskStatus", status.ToString());
+        }
+
+        public void SetAppUpdateTaskStatus(int status)
+        {
+            Registry.Set(Key, "AppUpdateTaskStatus", status.ToString());
+        }
+    }
+
+    /// <summary>
+    /// The RPC channel to the phone's accessory service. Each call prints one line and answers 0; the installed
+    /// apps are the lines "productId|name" of root/service/apps.txt. Events: each file dropped in
+    /// root/service/events while a handler is attached is raised through DeviceHubEventAll with its text.
+    /// </summary>
+    public sealed class RPCInterface
+    {
+        private FileSystemWatcher _watcher;
+        private DeviceHubEventHandler _handlers;
+
+        private static int Call(string call)
+        {
+            PhoneRoot.Print("rpc: " + call);
+            return 0;
+        }
+
+        public int Open(bool disposeItems)
+        {
+            return 0;
+        }
+
+        public int Close()
+        {
+            return 0;
+        }
+
+        public event DeviceHubEventHandler DeviceHubEventAll
+        {
+            add
+            {
+                _handlers += value;
+                Watch();
+            }
+            remove
+            {
+                _handlers -= value;
+            }
+        }
+
+        private void Watch()
+        {
+            if (_watcher != null) return;
+            var folder = PhoneRoot.Folder("service", "events");
+            _watcher = new FileSystemWatcher(folder) { EnableRaisingEvents = true };
+            _watcher.Created += (s, e) => Raise(e.FullPath);
+            _watcher.Renamed += (s, e) => Raise(e.FullPath);
+        }
+
+        private void Raise(string file)
+        {
+            string text = null;
+            for (var attempt = 0; attempt < 20 && text == null; attempt++)
+            {
+                try
+                {
+                    text = File.ReadAllText(file);
+                    File.Delete(file);
+                }
+                catch (IOException)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
+            }
+            if (text != null) _handlers?.Invoke(text.Trim());
+        }
+
+        private static string AppsFile => Path.Combine(PhoneRoot.Path, "service", "apps.txt");
+
+        private static List<string> Apps() => File.Exists(AppsFile) ? File.ReadAllLines(AppsFile).Where(l => l.Trim().Length > 0).ToList() : new List<string>();
+
+        /// <summary>The installed apps as '#'-separated "productId|name" entries.</summary>
+        public string GetAllApps()
+        {
+            return string.Join("#", Apps());
+        }
+
+        public string GetAppProductId(string packageName)
+        {
+            var entry = Apps().FirstOrDefault(a => a.Split('|').Skip(1).Contains(packageName));
+            return entry == null ? string.Empty : entry.Split('|')[0];
+        }
+
+        public int UninstallApp(string productId)
+        {
+            var apps = Apps();
+            if (apps.RemoveAll(a => a.Split('|')[0] == productId) == 0) return -1;
+            File.WriteAllLines(AppsFile, apps);
+            return Call("UninstallApp(" + productId + ")");
+        }
+
+        public int LaunchApp(string applicationId) => Call("LaunchApp(" + applicationId + ")");
+
+        public int SetLocation(bool enabled) => Call("SetLocation(" + enabled + ")");
+
+        public int SetConnectAction(string address, string action) => Call("SetConnectAction(" + address + ", " + action + ")");
+
+        public int RemoveWiredHeadset(bool withMicrophone) => Call("RemoveWiredHeadset(" + withMicrophone + ")");
+
+        public int EnableSafeUnpair(ulong address, bool enable) => Call("EnableSafeUnpair(" + address.ToString("X12") + ", " + enable + ")");
+
+        public int DisableBtEvent(ulong address) => Call("DisableBtEvent(" + address.ToString("X12") + ")");
+
+        public int EnableBtEvent(ulong address) => Call("EnableBtEvent(" + address.ToString("X12") + ")");
+
+        public int SetAppNotify(ulong address, string apps) => Call("SetAppNotify(" + address.ToString("X12") + ", " + apps + ")");
+
+        public int SetNightMode(ulong address, TimeSpan start, TimeSpan end, bool enable) => Call("SetNightMode(" + address.ToString("X12") + ", " + start + ", " + end + ", " + enable + ")");
+
+        public int SetSpeedDial(ulong address, string keyType, string name, string number, string action) => Call("SetSpeedDial(" + address.ToString("X12") + ", " + keyType + ", " + name + ", " + number + ", " + action + ")");
+
+        public int ResetSpeedDial(ulong address, string keyType) => Call("ResetSpeedDial(" + address.ToString("X12") + ", " + keyType + ")");
+
+        public int EnableAccessoryVoicePrompt(ulong address, bool enable) => Call("EnableAccessoryVoicePrompt(" + address.ToString("X12") + ", " + enable + ")");
+
+        public int EnableMulticonnection(ulong address, bool enable) => Call("EnableMulticonnection(" + address.ToString("X12") + ", " + enable + ")");
+
+        public int EnableRedial(ulong address, bool enable) => Call("EnableRedial(" + address.ToString("X12") + ", " + enable + ")");
+
+        public int EnableVoiceUiStatus(ulong address, bool enable) => Call("EnableVoiceUiStatus(" + address.ToString("X12") + ", " + enable + ")");
+
+        public int PlaySound(string path, bool isRingtone) => Call("PlaySound(" + path + ", " + isRingtone + ")");
+
+        public int LaunchAccessoryAppSetting() => Call("LaunchAccessoryAppSetting()");
+
+        public int StartUpdate(string serialNumber) => Call("StartUpdate(" + serialNumber + ")");
+    }
+}

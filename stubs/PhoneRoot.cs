@@ -14,7 +14,7 @@ namespace DeviceHub.Stubs
             get
             {
                 var root = Environment.GetEnvironmentVariable("DEVICEHUB_PHONE_ROOT");
-                return System.IO.Path.GetFullPath(string.IsNullOrEmpty(root) ? System.IO.Path.Combine(Directory.GetCurrentDirectory(), "phone") : root);
+                return global::System.IO.Path.GetFullPath(string.IsNullOrEmpty(root) ? global::System.IO.Path.Combine(Directory.GetCurrentDirectory(), "phone") : root);
             }
         }
 
@@ -31,13 +31,13 @@ namespace DeviceHub.Stubs
             {
                 return path;
             }
-            return System.IO.Path.Combine(Path, path.TrimStart('/'));
+            return global::System.IO.Path.Combine(Path, path.TrimStart('/'));
         }
 
         /// <summary>A folder under the root, created on first use.</summary>
         public static string Folder(params string[] parts)
         {
-            var folder = System.IO.Path.Combine(Path, System.IO.Path.Combine(parts));
+            var folder = global::System.IO.Path.Combine(Path, global::System.IO.Path.Combine(parts));
             Directory.CreateDirectory(folder);
             return folder;
         }

@@ -81,7 +81,7 @@ namespace DeviceHub.ServiceWrapper
         {
             lock (Lock)
             {
-                File.AppendAllText(Path.Combine(PhoneRoot.Path, "trace.log"), line);
+                File.AppendAllText(Path.Combine(PhoneRoot.Folder(), "trace.log"), line);
             }
         }
     }
@@ -209,7 +209,7 @@ namespace DeviceHub.ServiceWrapper
                 }
                 catch (IOException)
                 {
-                    System.Threading.Thread.Sleep(50);
+                    global::System.Threading.Thread.Sleep(50);
                 }
             }
             if (text != null) _handlers?.Invoke(text.Trim());

@@ -253,7 +253,7 @@ namespace Windows.Storage
                     if (pair.Value == null) continue;
                     json[pair.Key] = pair.Value is ApplicationDataCompositeValue composite
                         ? new JArray("composite", composite.ToJson())
-                        : new JArray(Kinds[pair.Value.GetType()], Convert.ToString(pair.Value, System.Globalization.CultureInfo.InvariantCulture));
+                        : new JArray(Kinds[pair.Value.GetType()], Convert.ToString(pair.Value, global::System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             return json;
@@ -276,9 +276,9 @@ namespace Windows.Storage
                     var type = Kinds.First(k => k.Value == kind).Key;
                     var text = (string)pair.Value[1];
                     value = type == typeof(Guid) ? Guid.Parse(text)
-                        : type == typeof(DateTimeOffset) ? DateTimeOffset.Parse(text, System.Globalization.CultureInfo.InvariantCulture)
-                        : type == typeof(TimeSpan) ? TimeSpan.Parse(text, System.Globalization.CultureInfo.InvariantCulture)
-                        : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+                        : type == typeof(DateTimeOffset) ? DateTimeOffset.Parse(text, global::System.Globalization.CultureInfo.InvariantCulture)
+                        : type == typeof(TimeSpan) ? TimeSpan.Parse(text, global::System.Globalization.CultureInfo.InvariantCulture)
+                        : Convert.ChangeType(text, type, global::System.Globalization.CultureInfo.InvariantCulture);
                 }
                 _values[pair.Key] = value;
             }

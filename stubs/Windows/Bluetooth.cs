@@ -97,7 +97,7 @@ namespace Windows.Devices.Bluetooth
         {
             var part = (deviceId ?? string.Empty).Split('#').FirstOrDefault(p => p.StartsWith("Dev_", StringComparison.OrdinalIgnoreCase));
             ulong address;
-            if (part == null || !ulong.TryParse(part.Substring(4), System.Globalization.NumberStyles.HexNumber, null, out address))
+            if (part == null || !ulong.TryParse(part.Substring(4), global::System.Globalization.NumberStyles.HexNumber, null, out address))
             {
                 throw new ArgumentException("The parameter is incorrect.", nameof(deviceId));
             }
@@ -257,7 +257,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
         public IAsyncOperation<GattCommunicationStatus> WriteValueAsync(IBuffer value, GattWriteOption writeOption)
         {
             if (!Reachable) return AsyncOperation<GattCommunicationStatus>.FromResult(GattCommunicationStatus.Unreachable);
-            var hex = BitConverter.ToString(System.Runtime.InteropServices.WindowsRuntime.WindowsRuntimeBufferExtensions.ToArray(value)).Replace("-", "");
+            var hex = BitConverter.ToString(global::System.Runtime.InteropServices.WindowsRuntime.WindowsRuntimeBufferExtensions.ToArray(value)).Replace("-", "");
             _lastWritten = hex;
             File.WriteAllText(_file, hex);
             PhoneRoot.Print("gatt: write " + Service.Device.BluetoothAddress.ToString("X12") + " " + Uuid.ToString("D") + " " + hex);
@@ -334,7 +334,7 @@ namespace Windows.Devices.Enumeration
                 foreach (var folder in Directory.GetDirectories(gatt).OrderBy(f => f, StringComparer.Ordinal))
                 {
                     ulong address;
-                    if (!ulong.TryParse(Path.GetFileName(folder), System.Globalization.NumberStyles.HexNumber, null, out address)) continue;
+                    if (!ulong.TryParse(Path.GetFileName(folder), global::System.Globalization.NumberStyles.HexNumber, null, out address)) continue;
                     var name = Path.Combine(folder, "name");
                     found.Add(new DeviceInformation(BluetoothLEDevice.IdOf(address), File.Exists(name) ? File.ReadAllText(name).Trim() : string.Empty));
                 }

@@ -87,3 +87,32 @@ namespace System
         public static TaskAwaiter GetAwaiter(this IAsyncAction action) => action.AsTaskCore().GetAwaiter();
     }
 }
+
+namespace Windows.Foundation
+{
+    public struct Rect
+    {
+        public Rect(double x, double y, double width, double height)
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+        }
+
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+    }
+}
+
+namespace System
+{
+    using global::Windows.Foundation;
+
+    public static class WindowsRuntimeTaskExtensions
+    {
+        public static IAsyncAction AsAsyncAction(this Task source) => AsyncAction.FromTask(source);
+    }
+}

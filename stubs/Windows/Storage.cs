@@ -56,7 +56,7 @@ namespace Windows.Storage
 
         internal string LocalPath { get; }
 
-        public string Name => System.IO.Path.GetFileName(LocalPath.TrimEnd('/'));
+        public string Name => global::System.IO.Path.GetFileName(LocalPath.TrimEnd('/'));
 
         public string Path => LocalPath;
 
@@ -156,16 +156,16 @@ namespace Windows.Storage
             return GetFilesAsync();
         }
 
-        internal string Combine(string name) => System.IO.Path.Combine(LocalPath, name.Replace('\\', '/'));
+        internal string Combine(string name) => global::System.IO.Path.Combine(LocalPath, name.Replace('\\', '/'));
 
         internal static string UniqueName(string local)
         {
-            var dir = System.IO.Path.GetDirectoryName(local);
-            var stem = System.IO.Path.GetFileNameWithoutExtension(local);
-            var ext = System.IO.Path.GetExtension(local);
+            var dir = global::System.IO.Path.GetDirectoryName(local);
+            var stem = global::System.IO.Path.GetFileNameWithoutExtension(local);
+            var ext = global::System.IO.Path.GetExtension(local);
             for (var i = 2; ; i++)
             {
-                var candidate = System.IO.Path.Combine(dir, stem + " (" + i + ")" + ext);
+                var candidate = global::System.IO.Path.Combine(dir, stem + " (" + i + ")" + ext);
                 if (!File.Exists(candidate) && !Directory.Exists(candidate)) return candidate;
             }
         }
@@ -180,9 +180,17 @@ namespace Windows.Storage
 
         internal string LocalPath { get; }
 
-        public string Name => System.IO.Path.GetFileName(LocalPath);
+        public string Name => global::System.IO.Path.GetFileName(LocalPath);
 
         public string Path => LocalPath;
+
+        public string ContentType => global::System.IO.Path.GetExtension(LocalPath).ToLowerInvariant() switch
+        {
+            ".wav" => "audio/wav",
+            ".mp3" => "audio/mpeg",
+            ".png" => "image/png",
+            _ => "application/octet-stream",
+        };
 
         public static IAsyncOperation<StorageFile> GetFileFromPathAsync(string path)
         {

@@ -111,7 +111,7 @@ namespace Windows.Storage.Streams
         {
             var bytes = new byte[codeUnitCount];
             ReadBytes(bytes);
-            return System.Text.Encoding.UTF8.GetString(bytes);
+            return global::System.Text.Encoding.UTF8.GetString(bytes);
         }
 
         public void Dispose()

@@ -22,7 +22,7 @@ namespace Common.Models
         {
         }
 
-        public virtual void RadioStateChanged(BluetoothRadioState state)
+        public virtual void RadioStateChanged(global::BtConnectionManager.BluetoothRadioState state)
         {
         }
 

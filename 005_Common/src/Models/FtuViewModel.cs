@@ -251,5 +251,31 @@ namespace Common.Models
                     
             }
         }
+
+        /// <summary>
+        /// Steps of a tag's setup, one per State value.
+        /// </summary>
+        public static class SUWState
+        {
+            public const int ChangeDisplayName = 0;
+            public const int SelectIcon = 1;
+            public const int VideoStep1 = 2;
+            public const int VideoStep2 = 3;
+            public const int VideoStep3 = 4;
+        }
+
+        /// <summary>
+        /// Steps of the first-time-use flow, one per State value.
+        /// </summary>
+        public static class FtuState
+        {
+            public const int Start = 0;
+            public const int ChooseIcon = 1;
+            public const int TutorialSlideShowStepOne = 2;
+            public const int TutorialSlideShowStepTwo = 3;
+            public const int LocationSettings = 4;
+            public const int TutorialMoreContent = 5;
+            public const int Finish = 6;
+        }
     }
 }

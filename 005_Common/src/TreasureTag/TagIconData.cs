@@ -7,7 +7,7 @@ namespace Common.TreasureTag
     /// One selectable icon in a picker; setting Index fills both image paths, and setting
     /// IsSelected drives background and opacity.
     /// </summary>
-    public class TagIconData : Utils.NotifyPropertyChanged
+    public class TagIconData : global::Utils.NotifyPropertyChanged
     {
         readonly Color _unselectedBgColor = Colors.Gray;
         readonly Color _selectedBgColor = Colors.LightGray;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Windows.ApplicationModel.Background;
-using Windows.ApplicationModel.Resources.Core;
 using Windows.Devices.Geolocation;
 using Windows.Storage;
 using Windows.UI.Xaml;

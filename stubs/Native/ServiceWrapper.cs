@@ -263,6 +263,8 @@ namespace DeviceHub.ServiceWrapper
 
         public int EnableAccessoryVoicePrompt(ulong address, bool enable) => Call("EnableAccessoryVoicePrompt(" + address.ToString("X12") + ", " + enable + ")");
 
+        public int SetAccessoryVoicePromptLanguage(ulong address, string language) => Call("SetAccessoryVoicePromptLanguage(" + address.ToString("X12") + ", " + language + ")");
+
         public int EnableMulticonnection(ulong address, bool enable) => Call("EnableMulticonnection(" + address.ToString("X12") + ", " + enable + ")");
 
         public int EnableRedial(ulong address, bool enable) => Call("EnableRedial(" + address.ToString("X12") + ", " + enable + ")");

@@ -247,6 +247,8 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 
         private bool Reachable => File.Exists(_file);
 
+        public IAsyncOperation<GattReadResult> ReadValueAsync() => ReadValueAsync(BluetoothCacheMode.Cached);
+
         public IAsyncOperation<GattReadResult> ReadValueAsync(BluetoothCacheMode cacheMode)
         {
             return AsyncOperation<GattReadResult>.FromResult(Reachable

@@ -80,6 +80,8 @@ namespace System
     {
         public static Task<TResult> AsTask<TResult>(this IAsyncOperation<TResult> operation) => operation.AsTaskCore();
 
+        public static Task<TResult> AsTask<TResult>(this IAsyncOperation<TResult> operation, global::System.Threading.CancellationToken cancellationToken) => operation.AsTaskCore().WaitAsync(cancellationToken);
+
         public static Task AsTask(this IAsyncAction action) => action.AsTaskCore();
 
         public static TaskAwaiter<TResult> GetAwaiter<TResult>(this IAsyncOperation<TResult> operation) => operation.AsTaskCore().GetAwaiter();

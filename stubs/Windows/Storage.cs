@@ -240,6 +240,8 @@ namespace Windows.Storage
             return AsyncAction.FromTask(Task.Run(() => File.Delete(LocalPath)));
         }
 
+        public StorageItemContentProperties Properties => new StorageItemContentProperties();
+
         public IAsyncOperation<BasicProperties> GetBasicPropertiesAsync()
         {
             return AsyncOperation<BasicProperties>.Run(() => Task.FromResult(new BasicProperties((ulong)new FileInfo(LocalPath).Length)));
@@ -273,6 +275,16 @@ namespace Windows.Storage
 
 namespace Windows.Storage.FileProperties
 {
+    public sealed class StorageItemContentProperties
+    {
+        public IAsyncOperation<MusicProperties> GetMusicPropertiesAsync() => AsyncOperation<MusicProperties>.FromResult(new MusicProperties());
+    }
+
+    /// <summary>Nothing of a sound file's tags is read by the parts.</summary>
+    public sealed class MusicProperties
+    {
+    }
+
     public sealed class BasicProperties
     {
         internal BasicProperties(ulong size)

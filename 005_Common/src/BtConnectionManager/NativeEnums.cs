@@ -35,6 +35,7 @@ namespace BtConnectionManager
         Connected,
         Disconnecting,
         Unpairing,
+        Unpaired,
     };
 
 
@@ -58,7 +59,9 @@ namespace BtConnectionManager
         /// </summary>
         None = 0,
         Limited,
-        General
+        General,
+        Off = None,
+        Normal = General
     };
 
     [TypeIdentifier("54246F65-69FB-4D03-B6AF-E87CD02512F1", "BtConnectionManager.AuthenticationRequirements")]

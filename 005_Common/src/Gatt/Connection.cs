@@ -40,9 +40,9 @@ namespace Common.Gatt
 
         public static Connection ForDeviceId(string id)
         {
-            // Only entries created by address can match here, because _bluetoothAddress is 0 for
-            // entries made by id. A repeated id lookup therefore adds a new Connection each time.
-            var result = Connections.FirstOrDefault(i => i._bluetoothAddress != 0 && i.Device != null && i.Device.DeviceId == id);
+            // Entries made by id match on that id; entries made by address match once their device
+            // is loaded.
+            var result = Connections.FirstOrDefault(i => i._id == id || (i.Device != null && i.Device.DeviceId == id));
 
             if (result == null)
             {

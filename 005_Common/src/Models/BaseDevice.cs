@@ -401,7 +401,7 @@ namespace Common.Models
         {
             Tracer.Trace("Bluetooth pairing completed. Address: " + btAddress + " HResult: " + hResult);
             TelemetryClient.Current.WriteInfo(TelemetryEventNames.InAppPairingHResult,
-                new ad<string>(hResult.ToString("X")));
+                new { HResult = hResult.ToString("X") });
             // Pairing completes on a callback thread; subscribers are raised on the UI thread
             // because they may touch bound UI.
             Execute.OnUiThread(() =>

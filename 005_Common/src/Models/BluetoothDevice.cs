@@ -376,9 +376,7 @@ namespace Common.Models
         {
             get
             {
-                // The level is read through the IAccessorySettings interface, a separate member
-                // from BtDeviceBatteryLevel, which the setter writes.
-                return ImageUtils.GetBatteryLevelImage(((IAccessorySettings)Settings).BatteryLevel);
+                return ImageUtils.GetBatteryLevelImage(Settings.BtDeviceBatteryLevel);
             }
         }
 

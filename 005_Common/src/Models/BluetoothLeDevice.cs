@@ -49,7 +49,7 @@ namespace Common.Models
         {
             if (!this.IsBusy)
             {
-                Utils.AccessorySettings settings = SettingsFactory.ForDevice(this.BluetoothAddress);
+                Common.Utils.AccessorySettings settings = SettingsFactory.ForDevice(this.BluetoothAddress);
                 // Written before the UI-thread work is queued, so the manual disconnect is
                 // recorded even if the cleanup below fails.
                 settings.ConnectionState = ConnectionState.ManuallyDisconnected;
@@ -98,7 +98,7 @@ namespace Common.Models
                     await connection.Connect(); 
                     
                     // Update settings
-                    Utils.AccessorySettings settings = SettingsFactory.ForDevice(this.BluetoothAddress);
+                    Common.Utils.AccessorySettings settings = SettingsFactory.ForDevice(this.BluetoothAddress);
 
                     // Handle user access of accessory (Win 10 phones)
                     DeviceHubConfig config = new DeviceHubConfig();

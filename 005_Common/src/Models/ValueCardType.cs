@@ -10,6 +10,7 @@ namespace Common.Models
         StayInTouch,
         Find,
         Ifttt,
-        Customize
+        Customize,
+        Unknown = NoValueCard
     }
 }

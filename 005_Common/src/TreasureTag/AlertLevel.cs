@@ -8,6 +8,7 @@ namespace Common.TreasureTag
         None = 0,
         Mild = 1,
         High = 2,
-        Unknown = 3
+        Unknown = 3,
+        SilentAlert = None
     }
 }

@@ -18,7 +18,7 @@ namespace Common.TreasureTag
     {
         public static void ExecutePostUpdate()
         {
-            Tracer.Trace(TRACE_ZONE.ALL);
+            Tracer.Trace(zone: TRACE_ZONE.ALL);
             // Runs on the UI thread; the caller returns before the work is done.
             Execute.OnUiThread(async () =>
             {

@@ -132,12 +132,12 @@ namespace Common.Utils
         /// </summary>
         public static async Task<LocationQueryResult> GetCurrentLocation()
         {
-            Tracer.Trace(">>>", Common.TRACE_ZONE.LOCATION);
+            Tracer.Trace(">>>", TRACE_ZONE.LOCATION);
 
             var applicationSettings = new ApplicationSettings();
             if (applicationSettings.IsLocationUsageAllowed == false)
             {
-                Tracer.Trace("<<<User has not granted access to use location using the application setting", Common.TRACE_ZONE.LOCATION);
+                Tracer.Trace("<<<User has not granted access to use location using the application setting", TRACE_ZONE.LOCATION);
                 // Refusals also stamp the time, so once consent is granted again a call within 15
                 // seconds returns this unauthorized result from cache.
                 locationLastUpdate = DateTime.UtcNow; // Set to utc now so that after a timeout there's no wasted query
@@ -149,7 +149,7 @@ namespace Common.Utils
 
             if (geoLocator.LocationStatus == PositionStatus.Disabled)
             {
-                Tracer.Trace("<<<User has not granted access to use location using the system setting", Common.TRACE_ZONE.LOCATION);
+                Tracer.Trace("<<<User has not granted access to use location using the system setting", TRACE_ZONE.LOCATION);
                 locationLastUpdate = DateTime.UtcNow; // Set to utc now so that after a timeout there's no wasted query
                 result = new LocationQueryResult() { IsUnauthorizedAccess = true };
                 return result;
@@ -159,14 +159,14 @@ namespace Common.Utils
             // the stored result without querying.
             if (locationLastUpdate > DateTime.UtcNow.AddSeconds(-15))
             {
-                Tracer.Trace("Returning cached location", Common.TRACE_ZONE.LOCATION);
+                Tracer.Trace("Returning cached location", TRACE_ZONE.LOCATION);
                 return result;
             }
 
             Geoposition position = null;
             try
             {
-                Tracer.Trace("Acquiring location", Common.TRACE_ZONE.LOCATION);
+                Tracer.Trace("Acquiring location", TRACE_ZONE.LOCATION);
                 // Accepts a position up to 5 minutes old and waits at most 10 seconds for a fix; a
                 // timeout is caught by the general handler below.
                 position = await geoLocator.GetGeopositionAsync(TimeSpan.FromMinutes(5), TimeSpan.FromSeconds(10));
@@ -197,14 +197,14 @@ namespace Common.Utils
             }
             catch (Exception e)
             {
-                Tracer.Trace(e.StackTrace, Common.TRACE_ZONE.EXCEPTION);
-                Tracer.Trace("Can't fetch current location", Common.TRACE_ZONE.EXCEPTION);
+                Tracer.Trace(e.StackTrace, TRACE_ZONE.EXCEPTION);
+                Tracer.Trace("Can't fetch current location", TRACE_ZONE.EXCEPTION);
                 // A failed query is cached for 15 seconds as well, as a result with no location.
                 result = new LocationQueryResult() { Location = null };
             }
 
             locationLastUpdate = DateTime.UtcNow;
-            Tracer.Trace("<<<", Common.TRACE_ZONE.LOCATION);
+            Tracer.Trace("<<<", TRACE_ZONE.LOCATION);
             return result;
         }
 
@@ -265,7 +265,7 @@ namespace Common.Utils
             catch (Exception e)
             {
                 Tracer.Trace(string.Format("Failed to register background task {0}, Exception: {1}", taskEntryPoint, e),
-                            Common.TRACE_ZONE.EXCEPTION);
+                            TRACE_ZONE.EXCEPTION);
                 taskRegistration = null;
             }
 
@@ -411,9 +411,9 @@ namespace Common.Utils
             get
             {
                 // Read and parse mini-config
-                ServiceConfiguration config = ServiceConfiguration.Parse(new Common.DhConfig().GetServiceConfiguration());
+                ServiceConfiguration config = ServiceConfiguration.Parse(new DhConfig().GetServiceConfiguration());
                 // Scan service supported devices
-                var devices = Common.Models.DeviceParser.Scan(config.DeviceFolder, null);
+                var devices = DeviceParser.Scan(config.DeviceFolder, null);
 
                 return devices;
             }

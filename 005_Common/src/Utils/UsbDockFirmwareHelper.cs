@@ -469,6 +469,7 @@ namespace Common.Utils
 
                         if (int.TryParse(mandatoryValue, out number) && number == 1)
                         {
+                            isMandatory = true;
                             break;
                         }
                     }

@@ -47,7 +47,7 @@ namespace Common.TreasureTag.QuietZone
                 // Matches by name only; the first registration with WiFiBackGroundTaskName wins.
                 foreach (var task in BackgroundTaskRegistration.AllTasks)
                 {
-                    if (task.Value.Name == WifiHelper.WiFiBackGroundTaskName)
+                    if (task.Value.Name == WifiHelper.TaskName_SystemEvent_WiFiChange)
                     {
                         _wifiTaskRegistration = task.Value;
                         _wifiTaskRegistration.Completed += WifiTaskCompleted;

@@ -11,7 +11,7 @@ namespace Common.TreasureTag.QuietZone
 {
     public static class WifiHelper
     {
-        private const string TaskName_SystemEvent_WiFiChange = "TreasureTagWiFiTask";
+        internal const string TaskName_SystemEvent_WiFiChange = "TreasureTagWiFiTask";
 
         /// <summary>
         /// stored connected wifi state, updated by NetworkInformationOnNetworkStatusChanged.

@@ -6,7 +6,6 @@ namespace BtConnectionManager
     /// This is a port for native code enums
     /// </summary>
 
-    [TypeIdentifier("54246F65-69FB-4D03-B6AF-E87CD02512F1", "BtConnectionManager.BluetoothRadioState")]
     public enum BluetoothRadioState 
     {
         /// <summary>
@@ -21,7 +20,6 @@ namespace BtConnectionManager
         Disabling,
     };
 
-    [TypeIdentifier("54246F65-69FB-4D03-B6AF-E87CD02512F1", "BtConnectionManager.BluetoothDeviceState")]
     public enum BluetoothDeviceState
     {
         /// <summary>
@@ -39,7 +37,6 @@ namespace BtConnectionManager
     };
 
 
-    [TypeIdentifier("54246F65-69FB-4D03-B6AF-E87CD02512F1", "BtConnectionManager.BluetoothConnectionState")]
     public enum BluetoothConnectionState
     {
         /// <summary>
@@ -51,7 +48,6 @@ namespace BtConnectionManager
         Disconnecting,
     };
 
-    [TypeIdentifier("54246F65-69FB-4D03-B6AF-E87CD02512F1", "BtConnectionManager.InquiryMode")]
     public enum InquiryMode
     {
         /// <summary>
@@ -64,7 +60,6 @@ namespace BtConnectionManager
         Normal = General
     };
 
-    [TypeIdentifier("54246F65-69FB-4D03-B6AF-E87CD02512F1", "BtConnectionManager.AuthenticationRequirements")]
     public enum AuthenticationRequirements
     {
         /// <summary>

@@ -23,9 +23,11 @@ namespace Common.Models
       if (properties.ContainsKey(RPCDefinitions.DH_ACC_CONNECTED))
       {
         // Only the value 1 means connected; any other integer means disconnected.
-        IsConnected = int.Parse(properties[RPCDefinitions.DH_ACC_CONNECTED]) == 1;
+        var connected = int.Parse(properties[RPCDefinitions.DH_ACC_CONNECTED]) == 1;
         // DeviceState mirrors the connection: connected maps to Paired, disconnected to Unpaired.
-        DeviceState = IsConnected ? BtConnectionManager.BluetoothDeviceState.Paired : BtConnectionManager.BluetoothDeviceState.Unpaired;
+        // It is set first, because its setter clears IsConnected for any state but Connected.
+        DeviceState = connected ? BtConnectionManager.BluetoothDeviceState.Paired : BtConnectionManager.BluetoothDeviceState.Unpaired;
+        IsConnected = connected;
       }
       if (properties.ContainsKey(RPCDefinitions.DH_USB_SERIAL_NUMBER))
       {

@@ -4,6 +4,9 @@
 // the page (toast, tile, dialog, GATT write, sound, launch) is printed as one line on standard output.
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("DeviceHub.TaskHost")]
 
 namespace DeviceHub.Stubs
 {

@@ -21,7 +21,7 @@ namespace DeviceHub.ServiceUpdater
             Tracer.Trace("<<<");
             return _updater;
         }
-        public DeviceHub.ServiceWrapper.PluginServiceHost GetServiceHost()
+        public PluginServiceHost GetServiceHost()
         {
             DeviceHub_ServiceUpdateRT.PluginService svc = new DeviceHub_ServiceUpdateRT.PluginService();
             PluginServiceHost sh = new PluginServiceHost(svc);

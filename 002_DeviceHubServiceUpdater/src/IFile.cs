@@ -36,7 +36,7 @@ namespace DeviceHub.ServiceUpdater
             {
                 nameCollisionOption = NameCollisionOption.ReplaceExisting;
             }
-            await source.CopyAsync(await StorageFolder.GetFolderFromPathAsync(Path.GetDirectoryName(destFileName)), Path.GetFileName(destFileName), nameCollisionOption);
+            await source.CopyAsync(await StorageFolder.GetFolderFromPathAsync(FolderOf(destFileName)), NameOf(destFileName), nameCollisionOption);
         }
 
         public async Task<Stream> CreateFileWriteStream(string path)
@@ -45,12 +45,12 @@ namespace DeviceHub.ServiceUpdater
             {
                 // Builds any missing folders first, so a write can target a path whose folders do
                 // not exist yet.
-                var directory = await CreateFolder(Path.GetDirectoryName(path));
+                var directory = await CreateFolder(FolderOf(path));
                 if (directory != null)
                 {
                     // CreateFileAsync with no collision option fails if the file already exists;
                     // the exception is traced and null is returned.
-                    var file = await directory.CreateFileAsync(Path.GetFileName(path));
+                    var file = await directory.CreateFileAsync(NameOf(path));
                     Stream mytextstream = await file.OpenStreamForWriteAsync();
                     return mytextstream;
                 }
@@ -100,6 +100,22 @@ namespace DeviceHub.ServiceUpdater
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The folder and the name of a phone path. Phone paths use backslashes, which System.IO.Path
+        /// takes for separators only on Windows.
+        /// </summary>
+        private static string FolderOf(string path)
+        {
+            int slash = path.LastIndexOf('\\');
+            return slash < 0 ? Path.GetDirectoryName(path) : path.Substring(0, slash);
+        }
+
+        private static string NameOf(string path)
+        {
+            int slash = path.LastIndexOf('\\');
+            return slash < 0 ? Path.GetFileName(path) : path.Substring(slash + 1);
         }
 
         public static bool FileOrFolderExists(string fullPath)

@@ -22,5 +22,9 @@ namespace DeviceHub.ServiceUpdater
         UnloadServiceFailed                = 6,
         LoadServiceFailed                  = 7,
         UpdateNotNeeded                    = 8,
+        // Nothing was changed: the app package carries no service content to install.
+        NotInstalled                       = 9,
+        // Nothing was changed: the phone's service configuration cannot be read, so it names no service.
+        Unsupported                        = 10,
     }
 }

@@ -3,9 +3,6 @@ namespace DeviceHub.Tasks
     using Common;
     using Common.Models;
     using Common.TreasureTag;
-    using Common.TreasureTag.Interop;
-    using Common.TreasureTag.Tasks;
-    using Common.TreasureTag.Tasks.Interop;
     using Common.Utils;
     using Common.WirelessCharger;
     using DeviceHub.ServiceUpdater;
@@ -42,10 +39,10 @@ namespace DeviceHub.Tasks
         private static async Task RegisterDeviceTasks()
         {
             // Awaited so it completes before any of the registrations below start.
-            await OemBackgroundTask2.Register();
+            await OemBackgroundTask.Register();
 
             // 1. Register Tiles tasks.
-            var taskManager = new OemBackgroundTask2();
+            var taskManager = new OemBackgroundTask();
             taskManager.RegisterBackgroundTask( new Tiles.TileUpdateTask() );
 
             // 2. Register WirelessCharger tasks.

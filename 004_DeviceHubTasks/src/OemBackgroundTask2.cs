@@ -12,7 +12,7 @@ namespace DeviceHub.Tasks
     /// Dispatches manufacturer trigger events to background tasks whose types are registered under
     /// a local settings container.
     /// </summary>
-    internal sealed class OemBackgroundTask2 : IBackgroundTask, IOemBackgroundTaskClass
+    public sealed class OemBackgroundTask : IBackgroundTask, IOemBackgroundTaskClass
     {
         /// <summary>
         /// Keys in this container have the form "&lt;assembly-qualified type&gt;__&lt;event&gt;",
@@ -22,7 +22,7 @@ namespace DeviceHub.Tasks
 
         private ApplicationDataContainer _root;
 
-        public OemBackgroundTask2()
+        public OemBackgroundTask()
         {
             var settings = ApplicationData.Current.LocalSettings;
             // Always opens the container, creating it when absent, so _root is never null after
@@ -39,7 +39,7 @@ namespace DeviceHub.Tasks
                 OemTrigger oemTrigger;
                 // Repeats while the trigger still holds details; Reset at the end of each pass
                 // clears them before the next read.
-                while ((oemTrigger = OemTrigger.ForTask(taskInstance, typeof(OemBackgroundTask2))) != null && (oemTrigger.TriggerDetails != null && oemTrigger.TriggerDetails.Any()))
+                while ((oemTrigger = OemTrigger.ForTask(taskInstance, typeof(OemBackgroundTask))) != null && (oemTrigger.TriggerDetails != null && oemTrigger.TriggerDetails.Any()))
                 {
                     Common.Utils.Tracer.Trace(String.Format("Got parameters:{0}", oemTrigger.TriggerDetails));
                     if (oemTrigger.TriggerDetails != null && oemTrigger.TriggerDetails.Count > 0)

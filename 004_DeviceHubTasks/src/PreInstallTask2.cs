@@ -9,7 +9,7 @@ namespace DeviceHub.Tasks
     /// Runs after install or update: updates data if needed, re-registers tasks, caches USB dock
     /// version data and records the resulting status.
     /// </summary>
-    internal sealed class PreInstallTask2 : IBackgroundTask
+    public sealed class PreInstallTask : IBackgroundTask
     {
         #region IBackgroundTask implementation
         private BackgroundTaskDeferral _deferral;

@@ -9,7 +9,7 @@ namespace DeviceHub.Tasks
     /// <summary>
     /// Runs a software update check in the background and holds a deferral until the check ends.
     /// </summary>
-    internal sealed class SoftwareUpdateTask2 : IBackgroundTask
+    public sealed class SoftwareUpdateTask : IBackgroundTask
     {
         #region IBackgroundTask implementation
         public async void Run(IBackgroundTaskInstance taskInstance)

@@ -14,7 +14,7 @@ namespace DeviceHub.Tasks
     /// <summary>
     /// The main update task.
     /// </summary>
-    internal sealed class UpdateTask2 : IBackgroundTask, ITileUpdateCallback
+    public sealed class UpdateTask : IBackgroundTask, ITileUpdateCallback
     {
         BackgroundTaskDeferral _deferral;
         BackgroundUpdate _updater;
@@ -59,7 +59,7 @@ namespace DeviceHub.Tasks
 
                 // The tile update reports back through TileUpdateCompleted on this instance, which
                 // sets the event the next step blocks on.
-                TileManager2.UpdateLegacyTiles(this);
+                TileManager.UpdateLegacyTiles(this);
 
                 // Wait for tile update completion - after tile update will
                 // TileUpdateCompleted() method be invoked and _legacyTileUpdateCompletionEvent

@@ -150,6 +150,26 @@ namespace DeviceHub.ServiceWrapper
     }
 
     /// <summary>
+    /// The legacy device agent's registry of accessories: one key per device under
+    /// root/registry/SOFTWARE/OEM/Nokia/DeviceAgent/Devices, its values the device's properties (e.g. Name, IsConnected).
+    /// </summary>
+    public sealed class RegistryAccess
+    {
+        private static string DevicesFolder => Path.Combine(PhoneRoot.Path, "registry", "SOFTWARE", "OEM", "Nokia", "DeviceAgent", "Devices");
+
+        public IEnumerable<string> GetDevices()
+        {
+            return Directory.Exists(DevicesFolder) ? Directory.GetDirectories(DevicesFolder).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToList() : new List<string>();
+        }
+
+        public IDictionary<string, string> GetDeviceProperties(string device)
+        {
+            var folder = Path.Combine(DevicesFolder, device);
+            return Directory.Exists(folder) ? Directory.GetFiles(folder).ToDictionary(Path.GetFileName, f => File.ReadAllText(f).Trim()) : null;
+        }
+    }
+
+    /// <summary>
     /// The RPC channel to the phone's accessory service. Each call prints one line and answers 0; the installed
     /// apps are the lines "productId|name" of root/service/apps.txt. Events: each file dropped in
     /// root/service/events while a handler is attached is raised through DeviceHubEventAll with its text.

@@ -118,3 +118,12 @@ namespace System
         public static IAsyncAction AsAsyncAction(this Task source) => AsyncAction.FromTask(source);
     }
 }
+
+namespace Windows.Foundation.Metadata
+{
+    /// <summary>Marks the overload that Windows Runtime callers see; nothing reads it here.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class DefaultOverloadAttribute : Attribute
+    {
+    }
+}

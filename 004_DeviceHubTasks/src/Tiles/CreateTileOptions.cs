@@ -8,5 +8,8 @@ namespace DeviceHub.Tasks.Tiles
         CreateIfNotExists = 0,
         DoNotCreate = 1,
         UpdateLegacyTile = 2,
+        Update = DoNotCreate,
+        SuppressCreation = UpdateLegacyTile,
+        LargeTileLivePrimaryOnly = DoNotCreate,
     }
 }

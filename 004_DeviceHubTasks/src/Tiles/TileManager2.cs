@@ -15,7 +15,7 @@ namespace DeviceHub.Tasks.Tiles
     /// <summary>
     /// Container class for all types of tiles.
     /// </summary>
-    public sealed class TileManager2
+    public sealed class TileManager
     {
         /// <summary>
         /// The default disconnected tile background color hex value.
@@ -42,7 +42,12 @@ namespace DeviceHub.Tasks.Tiles
         /// <param name="completionHandler">The callback to notify on the completion.</param>
         /// <param name="createTileOptions">Should tile be created if didn't previously exist, or only be updated.</param>
         /// <param name="tileId">The secondary tile id to be used when calling RequestCreateAsync.</param>
-        public static void CreateOrUpdateDeviceTile(UInt64 bluetoothAddress, int accessoryId, bool isConnected, ITileUpdateCallback completionHandler, TileCreateMode createTileOptions, string tileId)
+        public static void CreateOrUpdateDeviceTile(UInt64 bluetoothAddress, int accessoryId, bool isConnected, ITileUpdateCallback completionHandler, CreateTileOptions createTileOptions, string tileId = null)
+        {
+            CreateOrUpdateDeviceTile(bluetoothAddress, accessoryId, isConnected, completionHandler, (TileCreateMode)createTileOptions, tileId);
+        }
+
+        internal static void CreateOrUpdateDeviceTile(UInt64 bluetoothAddress, int accessoryId, bool isConnected, ITileUpdateCallback completionHandler, TileCreateMode createTileOptions, string tileId = null)
         {
             // Bail out unless there is a tile to update: DoNotCreate needs a tile keyed by the
             // address, and UpdateLegacyTile needs a non-blank legacy tile id that still exists.
@@ -66,7 +71,7 @@ namespace DeviceHub.Tasks.Tiles
         /// <param name="isConnected">A value whether or not the accessory is connected.</param>
         /// <param name="completionHandler">The callback to notify on the completion.</param>
         /// <param name="tileId">The secondary tile id to be used when calling RequestCreateAsync.</param>
-        public async static void CreateOrUpdateDeviceTile(UInt64 bluetoothAddress, int accessoryId, bool isConnected, ITileUpdateCallback completionHandler, string tileId)
+        public async static void CreateOrUpdateDeviceTile(UInt64 bluetoothAddress, int accessoryId, bool isConnected, ITileUpdateCallback completionHandler = null, string tileId = null)
         {
             // The raw int is cast without a range check. Values outside AccessoryId reach the
             // default branch and get the common generator.
@@ -76,9 +81,9 @@ namespace DeviceHub.Tasks.Tiles
             ITileContentGenerator generator = null;
             switch (id)
             {
-                case AccessoryId.Legacy_TreasureTag1:
-                case AccessoryId.Legacy_TreasureTag2:
-                case AccessoryId.Legacy_TreasureTag3:
+                case AccessoryId.TreasureTag:
+                case AccessoryId.TreasureTagMini:
+                case AccessoryId.Valora:
                     generator = new TreasureTagTileGenerator();
                     break;
                 default:

@@ -38,7 +38,7 @@ namespace DeviceHub.Tasks.Tiles
             // the eventname check for "btdeviceevent" fails.
             if (details.Count > 0 && details.ContainsKey("eventname") && details["eventname"] == "btdeviceevent" || wiredHeadSetEvent) 
             {
-                TileManager2.UpdateApplicationTile();
+                TileManager.UpdateApplicationTile();
                 Tracer.Trace(details["eventname"]);
                 if (details.ContainsKey("btaddress") || wiredHeadSetEvent)
                 {
@@ -84,7 +84,7 @@ namespace DeviceHub.Tasks.Tiles
                         }
                         // DoNotCreate keeps a pinned-tile refresh from pinning a new tile from the
                         // background.
-                        TileManager2.CreateOrUpdateDeviceTile(btAddress,(int)accessoryId, connected, this, TileCreateMode.DoNotCreate);
+                        TileManager.CreateOrUpdateDeviceTile(btAddress,(int)accessoryId, connected, this, TileCreateMode.DoNotCreate);
                         // If the callback never fires, this wait does not return, because the
                         // event has no timeout.
                         _tileUpdateCompletionEvent.WaitOne();
@@ -93,7 +93,7 @@ namespace DeviceHub.Tasks.Tiles
             }
             else if (details.Count > 0 && details.ContainsKey("eventname") && details["eventname"] == "usbdockevent")
             {
-                TileManager2.UpdateApplicationTile();
+                TileManager.UpdateApplicationTile();
                 // The dock tile id is fixed, ulong.MaxValue - 2, and both "connected" and "name"
                 // are needed to build the update.
                 if (SecondaryTile.Exists(18446744073709551613ul.ToString()) && details.ContainsKey("connected") &&
@@ -113,7 +113,7 @@ namespace DeviceHub.Tasks.Tiles
                     {
                         connected = false;
                     }
-                    TileManager2.CreateOrUpdateDeviceTile(18446744073709551613ul,(int)accessoryId, connected, this);
+                    TileManager.CreateOrUpdateDeviceTile(18446744073709551613ul,(int)accessoryId, connected, this);
                     _tileUpdateCompletionEvent.WaitOne();
                 }
             }
@@ -122,7 +122,7 @@ namespace DeviceHub.Tasks.Tiles
                      details.ContainsKey("btradio") && details["btradio"] != "DH_BRS_ENABLED")
             {
                 Tracer.Trace("BT master switch is off");
-                TileManager2.UpdateApplicationTile();
+                TileManager.UpdateApplicationTile();
                 var devicesOfInterest = Helper.PairedDevices.Where(i => SecondaryTile.Exists(i.BluetoothAddress.ToString())).ToArray();
                 Tracer.Trace("secondarytiles to be updated: " + devicesOfInterest.Length);
                 if (devicesOfInterest.Any())
@@ -132,7 +132,7 @@ namespace DeviceHub.Tasks.Tiles
                         Tracer.Trace("updating.. ");
                         // Every device is updated as disconnected. Several updates share one
                         // callback target.
-                        TileManager2.CreateOrUpdateDeviceTile(device.BluetoothAddress, (int)device.AccessoryId, false, this);
+                        TileManager.CreateOrUpdateDeviceTile(device.BluetoothAddress, (int)device.AccessoryId, false, this);
                         Tracer.Trace("done.. ");
                     }
 

@@ -15,7 +15,7 @@ namespace DeviceHub.Tasks.TreasureTag
     /// Handles connection-change triggers for tracker tags. It shows left-behind or found toasts,
     /// detects reconnect loops and reconnects over GATT.
     /// </summary>
-    public sealed class BtConnectionBackgroundTask2 : IBackgroundTask
+    public sealed class BtConnectionBackgroundTask : IBackgroundTask
     {
         /// <summary>
         /// Uses async void as the IBackgroundTask entry point. The deferral keeps the task alive

@@ -4,7 +4,6 @@ using Windows.ApplicationModel.Background;
 using Windows.Devices.Bluetooth;
 using Windows.Devices.Bluetooth.Background;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
-using Windows.Media.Capture;
 using DeviceHub.ServiceWrapper;
 using Common.Models;
 using Common.TreasureTag;
@@ -12,7 +11,7 @@ using Common.Utils;
 
 namespace DeviceHub.Tasks.TreasureTag
 {
-    sealed class GattBackgroundTask2 : IBackgroundTask
+    public sealed class GattBackgroundTask : IBackgroundTask
     {
         public void Run(IBackgroundTaskInstance taskInstance)
         {

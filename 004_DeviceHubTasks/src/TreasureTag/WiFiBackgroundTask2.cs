@@ -8,7 +8,7 @@ using Common.TreasureTag.QuietZone;
 
 namespace DeviceHub.Tasks.TreasureTag
 {
-    sealed class WiFiBackgroundTask2 : IBackgroundTask
+    public sealed class WiFiBackgroundTask : IBackgroundTask
     {
         async public void Run(IBackgroundTaskInstance taskInstance)
         {

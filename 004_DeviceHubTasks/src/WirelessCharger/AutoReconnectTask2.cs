@@ -11,7 +11,7 @@ namespace DeviceHub.Tasks.WirelessCharger
     /// Connection-change task that reconnects to the pad and unregisters itself when a reconnect
     /// loop is detected.
     /// </summary>
-    internal sealed class AutoReconnectTask2 : IBackgroundTask
+    public sealed class AutoReconnectTask : IBackgroundTask
     {
         /// <summary>
         /// async void returns at the first await, so the deferral keeps the task alive until the

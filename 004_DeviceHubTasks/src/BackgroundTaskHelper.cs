@@ -24,12 +24,12 @@ namespace DeviceHub.Tasks
             foreach (var cur in BackgroundTaskRegistration.AllTasks)
                 if (cur.Value.Name == appUpdateTaskName) cur.Value.Unregister(true);
 
-            RegisterGenericAzureTask(appUpdateTaskName, new OemBackgroundTask(), TaskConstants.EXCHANGE_APP_UPDATE_TASK_NAME);
+            BackgroundTaskRegistrar.RegisterSoftwareUpdateTask();
         }
 
         public static IAsyncAction RegisterTasksOnLaunchOrUpdate()
         {
-            return ChargerUtils.RegisterTasksOnLaunchOrUpdate();
+            return BackgroundTaskRegistrar.RegisterTasksOnLaunchOrUpdate();
         }
     }
 }

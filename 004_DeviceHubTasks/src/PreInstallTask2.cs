@@ -17,7 +17,7 @@ namespace DeviceHub.Tasks
 
         public async void Run(IBackgroundTaskInstance taskInstance)
         {
-            const TelemetryEventNames eventName = TelemetryEventNames.BackgroundTaskPreInstall;
+            string eventName = TelemetryEventNames.BackgroundTaskPreInstall;
             Common.Utils.Tracer.Trace(">>>", TRACE_ZONE.GENERAL_INFO);
             using (var telemetry = TelemetryClient.Current)
             {

@@ -62,7 +62,7 @@ namespace DeviceHub.Tasks
                             }
 
                             string toastConnected = string.Format(LocalizationManager.GetString("NLNokiaDeviceHubDevicesConnectedStatusTileText"), deviceNickname);
-                            Utils.ShowToast(string.Format(toastConnected, deviceNickname), false, toastResume);
+                            Common.Utils.Utils.ShowToast(string.Format(toastConnected, deviceNickname), false, toastResume);
 
                         }
 

@@ -195,7 +195,7 @@ namespace Windows.Storage
 
         public object this[string key]
         {
-            get { lock (_values) return _values[key]; }
+            get { lock (_values) return _values.TryGetValue(key, out var value) ? value : null; }
             set { lock (_values) _values[key] = Checked(value); Changed(); }
         }
 

@@ -212,19 +212,16 @@ namespace Windows.ApplicationModel.Background
         /// </summary>
         public static IAsyncOperation<BackgroundAccessStatus> RequestAccessAsync()
         {
-            return AsyncOperation<BackgroundAccessStatus>.Run(() =>
+            lock (typeof(BackgroundExecutionManager))
             {
-                lock (typeof(BackgroundExecutionManager))
+                var status = BackgroundTaskStore.Access();
+                if (status == null)
                 {
-                    var status = BackgroundTaskStore.Access();
-                    if (status == null)
-                    {
-                        status = BackgroundAccessStatus.AllowedMayUseActiveRealTimeConnectivity;
-                        BackgroundTaskStore.WriteAll(BackgroundTaskStore.AccessFile, status.ToString());
-                    }
-                    return Task.FromResult(status.Value);
+                    status = BackgroundAccessStatus.AllowedMayUseActiveRealTimeConnectivity;
+                    BackgroundTaskStore.WriteAll(BackgroundTaskStore.AccessFile, status.ToString());
                 }
-            });
+                return AsyncOperation<BackgroundAccessStatus>.FromResult(status.Value);
+            }
         }
     }
 

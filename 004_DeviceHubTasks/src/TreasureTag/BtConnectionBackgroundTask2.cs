@@ -108,7 +108,7 @@ namespace DeviceHub.Tasks.TreasureTag
                             settings.ConnectionErrorState = ConnectionErrorState.ReconnectLoopDetected;
 
                             // Remove the task that executes the code to check for connection state changes.
-                            BackgroundTaskHelper.RemoveBtConnectionTask(device.BluetoothAddress);
+                            Common.TreasureTag.BackgroundTaskHelper.RemoveBtConnectionTask(device.BluetoothAddress);
                         }
                         else
                         {
@@ -124,7 +124,7 @@ namespace DeviceHub.Tasks.TreasureTag
                                 {
                                     displayName = string.IsNullOrEmpty(settings.NickName) ? settings.Name : settings.NickName;
                                 }
-                                Utils.ShowToast(string.Format(lostTo, displayName), false);
+                                Common.Utils.Utils.ShowToast(string.Format(lostTo, displayName), false);
                             }
                         }
                     }
@@ -144,7 +144,7 @@ namespace DeviceHub.Tasks.TreasureTag
                             displayName = string.IsNullOrEmpty(settings.NickName) ? settings.Name : settings.NickName;
                         }
 
-                        Utils.ShowToast(string.Format(foundTo, displayName), false);
+                        Common.Utils.Utils.ShowToast(string.Format(foundTo, displayName), false);
                     }
 
                     TagAlertHelper.EnableTagToasts(device.BluetoothAddress, true);

@@ -22,6 +22,7 @@ namespace Common.Models
         /// None is 0, the default, meaning no error.
         /// </summary>
         None, 
-        KeyPairMismatch
+        KeyPairMismatch,
+        ReconnectLoopDetected
     }
 }

@@ -8,5 +8,6 @@ namespace Common.Utils
         FirstTimeInstall,
         NotUpdated,
         Updated,
+        NoPairedDevicesFound,
     }
 }

@@ -11,6 +11,9 @@ namespace Common.Utils
         TELEMETRY,
         NFT,
         EXCEPTION,
-        ERROR
+        ERROR,
+        GENERAL_INFO,
+        GENERAL_ERROR,
+        ERRORS
     }
 }

@@ -12,7 +12,7 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Navigation;
-using DeviceHubWP.App;
+using static DeviceHubWP.App;
 
 namespace DeviceHub.App.Pages
 {

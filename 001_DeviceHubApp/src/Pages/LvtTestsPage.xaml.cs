@@ -272,7 +272,7 @@ namespace DeviceHub.App.Pages
             // Pairing help pages read the accessory and a display name from these keys. The
             // charger help below sends only "command".
             Dictionary<string, object> parameters = new Dictionary<string, object>();
-            parameters.Add("device", AccessoryId.TREASURE_TAG);
+            parameters.Add("device", AccessoryId.TreasureTag);
             parameters.Add("command", "Treasure Tag");
             this.Frame.Navigate(typeof(TreasureTag.Pages.PairingErrorPage), parameters);
         }
@@ -280,7 +280,7 @@ namespace DeviceHub.App.Pages
         private void TreasureTagMiniHelpButton_Click(object sender, Windows.UI.Xaml.RoutedEventArgs e)
         {
             Dictionary<string, object> parameters = new Dictionary<string, object>();
-            parameters.Add("device", AccessoryId.TREASURE_TAG_MINI);
+            parameters.Add("device", AccessoryId.TreasureTagMini);
             parameters.Add("command", "Treasure Tag Mini");
             this.Frame.Navigate(typeof(TreasureTag.Pages.PairingErrorPage), parameters);
         }
@@ -288,7 +288,7 @@ namespace DeviceHub.App.Pages
         private void TreasureTagFirmwareUpdateButton_Click(object sender, Windows.UI.Xaml.RoutedEventArgs e)
         {
             // Takes the first paired tag. With no tag paired the page gets a null "device" entry.
-            Device device = DeviceHubWP.App.PairedDeviceContainer.PairedDevices.FirstOrDefault(d => d.AccessoryId == AccessoryId.TREASURE_TAG);
+            Device device = DeviceHubWP.App.PairedDeviceContainer.PairedDevices.FirstOrDefault(d => d.AccessoryId == AccessoryId.TreasureTag);
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add("device", device);
             // The page receives this fixed label regardless of which tag was found.
@@ -353,7 +353,7 @@ namespace DeviceHub.App.Pages
         {
             // Passes the first paired charger, or null when none is paired, as the navigation
             // parameter itself instead of a dictionary.
-            Device device = DeviceHubWP.App.PairedDeviceContainer.PairedDevices.FirstOrDefault(d => d.AccessoryId == AccessoryId.VALORA);
+            Device device = DeviceHubWP.App.PairedDeviceContainer.PairedDevices.FirstOrDefault(d => d.AccessoryId == AccessoryId.Valora);
             this.Frame.Navigate(typeof(WirelessCharger.Pages.FtuPage), device);  // Launch the Wireless Charger FTU
         }
 
@@ -420,7 +420,7 @@ namespace DeviceHub.App.Pages
             // Needs a USB dock among the paired devices. With none, FirstOrDefault yields null and
             // the next assignment throws. The cast assumes the paired entry for USB_DOCK is a
             // UsbDockDevice.
-            UsbDockDevice device = (UsbDockDevice)DeviceHubWP.App.PairedDeviceContainer.PairedDevices.FirstOrDefault(d => d.AccessoryId == AccessoryId.USB_DOCK);
+            UsbDockDevice device = (UsbDockDevice)DeviceHubWP.App.PairedDeviceContainer.PairedDevices.FirstOrDefault(d => d.AccessoryId == AccessoryId.Munchkin);
             // This overwrites the live status on the shared paired device object, so the faked
             // state stays after leaving the page.
             device.UpdateStatus = command;

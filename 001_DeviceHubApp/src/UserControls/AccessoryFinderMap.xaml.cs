@@ -893,10 +893,10 @@ namespace DeviceHub.App.UserControls
                 case AccessoryId.Guru:
                     uri = "ms-appx:///Assets/VisualAssets/Find_Guru.png";
                     break;
-                case AccessoryId.JpbPlayUp:
+                case AccessoryId.JblPlayUp:
                     uri = "ms-appx:///Assets/VisualAssets/Find_JPBPlayUp.png";
                     break;
-                case AccessoryId.JpbPowerUp:
+                case AccessoryId.JblPowerUp:
                     uri = "ms-appx:///Assets/VisualAssets/Find_JPBPowerUp.png";
                     break;
                 case AccessoryId.Peltori:

@@ -1,7 +1,7 @@
 using Common.Models;
 using Common.Utils;
 using DeviceHub.App.Pages;
-using DeviceHubWP.App;
+using static DeviceHubWP.App;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

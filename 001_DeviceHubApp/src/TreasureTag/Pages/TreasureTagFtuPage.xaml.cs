@@ -20,7 +20,7 @@ using Common.Models;
 using System.ComponentModel;
 using Common.Converters;
 using Windows.System;
-using DeviceHubWP.App;
+using static DeviceHubWP.App;
 using DeviceHub.App.TreasureTag.UserControls;
 using FtuViewModel = Common.TreasureTag.FtuViewModel;
 

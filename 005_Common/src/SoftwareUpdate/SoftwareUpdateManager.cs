@@ -34,7 +34,7 @@ namespace Common.SoftwareUpdate
 
         private string GetFirmwareFolder()
         {
-            return @"c:\Data\SharedData\OEM\Public\Vendor\DeviceHub\Firmware\";
+            return @"c:\Data\SharedData\OEM\Public\Nokia\DeviceHub\Firmware\";
         }
 
         public async Task CheckForUpdates(Common.Models.Device device = null)

@@ -9,7 +9,11 @@
 //   pairing.txt  the accessories' answers to pairing, one a line: "ADDRESS|HRESULT" (0 accepts, e.g. 0x80070005
 //                refuses). An accessory in range and not listed accepts; one out of range is not reached.
 // Each call that acts on the radio prints one line "bt: ..."; registered observers hear what follows from it and
-// from changes a person makes to these files.
+// from changes a person makes to these files. The phone's accessory service follows the radio as well: an accessory
+// that accepts pairing gets its device file (in the service's devices folder: eventname, name, btaddress, cod and
+// state|BDS_PAIRED), a paired accessory's device file takes the state a connect or disconnect gives it
+// (state|BDS_CONNECTED, state|BDS_PAIRED), an unpaired accessory's file is removed, and the service tells the app
+// (a btdeviceevent with the file's text, dropped in root/service/events; see ServiceWrapper.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -107,7 +111,7 @@ namespace BtConnectionManager
         private static int _lastHandle;
         private static bool _inquiring;
         private static bool? _radioOn;
-        private static FileSystemWatcher _watcher;
+        private static FileWatch _watcher;
         private static Timer _settle;
 
         internal sealed class Accessory
@@ -192,7 +196,11 @@ namespace BtConnectionManager
             int result;
             if (!RadioOn) result = ErrorNotReady;
             else result = PairingAnswer(address) ?? (Reachable(address) ? 0 : ErrorDeviceNotConnected);
-            if (result == 0) NotifyDevice(address, BluetoothDeviceState.Paired);
+            if (result == 0)
+            {
+                NotifyDevice(address, BluetoothDeviceState.Paired);
+                ServiceDeviceFiles.Paired(Of(address));
+            }
             Safe(() => callback.OutgoingPairingCompleted(address, result));
         }
 
@@ -201,7 +209,9 @@ namespace BtConnectionManager
             PhoneRoot.Print("bt: connect " + Hex(address));
             Task.Run(() =>
             {
-                if (RadioOn && Reachable(address)) NotifyDevice(address, BluetoothDeviceState.Connected);
+                if (!RadioOn || !Reachable(address)) return;
+                NotifyDevice(address, BluetoothDeviceState.Connected);
+                ServiceDeviceFiles.SetState(address, "BDS_CONNECTED");
             });
         }
 
@@ -210,19 +220,31 @@ namespace BtConnectionManager
             PhoneRoot.Print("bt: disconnect " + Hex(address));
             Task.Run(() =>
             {
-                if (RadioOn) NotifyDevice(address, BluetoothDeviceState.Paired);
+                if (!RadioOn) return;
+                NotifyDevice(address, BluetoothDeviceState.Paired);
+                ServiceDeviceFiles.SetState(address, "BDS_PAIRED");
             });
         }
 
         internal static void Unpair(ulong address)
         {
             PhoneRoot.Print("bt: unpair " + Hex(address));
-            Task.Run(() => NotifyDevice(address, RadioOn && Reachable(address) ? BluetoothDeviceState.Visible : BluetoothDeviceState.NotVisible));
+            Task.Run(() =>
+            {
+                NotifyDevice(address, RadioOn && Reachable(address) ? BluetoothDeviceState.Visible : BluetoothDeviceState.NotVisible);
+                ServiceDeviceFiles.Remove(address);
+            });
+        }
+
+        /// <summary>The accessory at this address as the radio knows it: from inrange.txt, else a BLE accessory's name.</summary>
+        private static Accessory Of(ulong address)
+        {
+            return InRange().FirstOrDefault(a => a.Address == address) ?? new Accessory { Address = address, Name = GattName(address) };
         }
 
         private static void NotifyDevice(ulong address, BluetoothDeviceState state)
         {
-            var accessory = InRange().FirstOrDefault(a => a.Address == address) ?? new Accessory { Address = address, Name = GattName(address) };
+            var accessory = Of(address);
             foreach (var observer in Snapshot())
             {
                 Safe(() => observer.RemoteDeviceChanged(address, state, accessory.ClassOfDevice, accessory.Name));
@@ -251,16 +273,7 @@ namespace BtConnectionManager
         {
             if (_watcher != null) return;
             _settle = new Timer(_ => Changed());
-            _watcher = new FileSystemWatcher(PhoneRoot.Folder("bt"), "*.txt")
-            {
-                NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite | NotifyFilters.Size | NotifyFilters.CreationTime,
-            };
-            FileSystemEventHandler changed = (s, e) => _settle.Change(100, Timeout.Infinite);
-            _watcher.Created += changed;
-            _watcher.Changed += changed;
-            _watcher.Deleted += changed;
-            _watcher.Renamed += (s, e) => _settle.Change(100, Timeout.Infinite);
-            _watcher.EnableRaisingEvents = true;
+            _watcher = new FileWatch(PhoneRoot.Folder("bt"), () => _settle.Change(100, Timeout.Infinite));
         }
 
         private static void Changed()
@@ -397,6 +410,101 @@ namespace BtConnectionManager
                 return parsed;
             }
             return long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
+        }
+    }
+
+    /// <summary>The phone's accessory service keeping its device files as the radio reports: see the top of the file.</summary>
+    internal static class ServiceDeviceFiles
+    {
+        private static readonly object Lock = new object();
+
+        /// <summary>The device file of a paired accessory takes the state; an address with no file has none to change.</summary>
+        internal static void SetState(ulong address, string state)
+        {
+            lock (Lock)
+            {
+                var file = FileOf(address);
+                if (file == null) return;
+                var lines = File.ReadAllLines(file).Where(line => !line.Trim().StartsWith("state|", StringComparison.Ordinal)).ToList();
+                lines.Add("state|" + state);
+                File.WriteAllLines(file, lines);
+                Tell(lines);
+            }
+        }
+
+        /// <summary>A newly paired accessory gets its device file (an earlier one of the address is written over), named
+        /// bt_ADDRESS, in the lines DeviceParser reads.</summary>
+        internal static void Paired(BluetoothStack.Accessory accessory)
+        {
+            lock (Lock)
+            {
+                var folder = Folder();
+                if (folder == null) return;
+                var hex = BluetoothStack.Hex(accessory.Address).ToLowerInvariant();
+                var lines = new List<string>
+                {
+                    "eventname|btdeviceevent",
+                    "name|" + accessory.Name,
+                    "btaddress|" + string.Join(":", Enumerable.Range(0, 6).Select(i => hex.Substring(i * 2, 2))),
+                    "cod|" + accessory.ClassOfDevice.ToString(CultureInfo.InvariantCulture),
+                    "state|BDS_PAIRED",
+                };
+                Directory.CreateDirectory(folder);
+                File.WriteAllLines(FileOf(accessory.Address) ?? Path.Combine(folder, "bt_" + BluetoothStack.Hex(accessory.Address)), lines);
+                Tell(lines);
+            }
+        }
+
+        /// <summary>The device file of an unpaired accessory goes.</summary>
+        internal static void Remove(ulong address)
+        {
+            lock (Lock)
+            {
+                var file = FileOf(address);
+                if (file == null) return;
+                var lines = File.ReadAllLines(file).Where(line => !line.Trim().StartsWith("state|", StringComparison.Ordinal)).ToList();
+                File.Delete(file);
+                lines.Add("state|BDS_NOT_VISIBLE");
+                Tell(lines);
+            }
+        }
+
+        /// <summary>The service's event to the app: the device's lines, as a file dropped in root/service/events.</summary>
+        private static void Tell(List<string> lines)
+        {
+            var events = PhoneRoot.Folder("service", "events");
+            var name = "btdeviceevent-" + Guid.NewGuid().ToString("N");
+            var temporary = Path.Combine(PhoneRoot.Folder("service"), name + ".tmp");
+            File.WriteAllLines(temporary, lines);
+            File.Move(temporary, Path.Combine(events, name));
+        }
+
+        /// <summary>The file in the service's devices folder whose btaddress is this address (hex with ':', or decimal).</summary>
+        private static string FileOf(ulong address)
+        {
+            var folder = Folder();
+            if (folder == null || !Directory.Exists(folder)) return null;
+            foreach (var file in Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal))
+            {
+                var line = File.ReadAllLines(file).Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("btaddress|", StringComparison.Ordinal));
+                if (line == null) continue;
+                var text = line.Substring("btaddress|".Length).Trim();
+                ulong value;
+                var parsed = text.Contains(':')
+                    ? ulong.TryParse(text.Replace(":", string.Empty), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value)
+                    : ulong.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
+                if (parsed && value == address) return file;
+            }
+            return null;
+        }
+
+        /// <summary>The service's devices folder (its configuration's deviceFileRoot) under the phone root.</summary>
+        private static string Folder()
+        {
+            var root = new DeviceHub.ServiceWrapper.DeviceHubConfig().GetDeviceHubConfig().Split('|')
+                .Select(entry => entry.Split(new[] { '=' }, 2))
+                .FirstOrDefault(entry => entry.Length == 2 && entry[0] == "deviceFileRoot");
+            return root == null ? null : PhoneRoot.Map(root[1]);
         }
     }
 }

@@ -172,11 +172,13 @@ namespace DeviceHub.ServiceWrapper
     /// <summary>
     /// The RPC channel to the phone's accessory service. Each call prints one line and answers 0; the installed
     /// apps are the lines "productId|name" of root/service/apps.txt. Events: each file dropped in
-    /// root/service/events while a handler is attached is raised through DeviceHubEventAll with its text.
+    /// root/service/events while a handler is attached is raised through DeviceHubEventAll with its text, and a
+    /// started dock update reports its progress the same way (StartUpdate).
     /// </summary>
     public sealed class RPCInterface
     {
-        private FileSystemWatcher _watcher;
+        private FileWatch _watcher;
+        private string _eventsFolder;
         private DeviceHubEventHandler _handlers;
 
         private static int Call(string call)
@@ -210,11 +212,16 @@ namespace DeviceHub.ServiceWrapper
 
         private void Watch()
         {
-            if (_watcher != null) return;
+            // The events folder of the phone root in use now (one process may play several phones in turn).
             var folder = PhoneRoot.Folder("service", "events");
-            _watcher = new FileSystemWatcher(folder) { EnableRaisingEvents = true };
-            _watcher.Created += (s, e) => Raise(e.FullPath);
-            _watcher.Renamed += (s, e) => Raise(e.FullPath);
+            if (_watcher != null && _eventsFolder == folder) return;
+            _watcher?.Dispose();
+            _eventsFolder = folder;
+            _watcher = new FileWatch(folder, () =>
+            {
+                if (!Directory.Exists(folder)) return;
+                foreach (var file in Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal)) Raise(file);
+            });
         }
 
         private void Raise(string file)
@@ -224,7 +231,14 @@ namespace DeviceHub.ServiceWrapper
             {
                 try
                 {
+                    // A file is told as soon as it is created: empty, its event is still being written.
                     text = File.ReadAllText(file);
+                    if (text.Length == 0)
+                    {
+                        text = null;
+                        global::System.Threading.Thread.Sleep(50);
+                        continue;
+                    }
                     File.Delete(file);
                 }
                 catch (IOException)
@@ -232,7 +246,24 @@ namespace DeviceHub.ServiceWrapper
                     global::System.Threading.Thread.Sleep(50);
                 }
             }
-            if (text != null) _handlers?.Invoke(text.Trim());
+            if (text != null) Deliver(text.Trim());
+        }
+
+        /// <summary>
+        /// An event to the app. An exception the app's handler lets out goes to the app's unhandled-exception handler
+        /// on its UI thread, as on the phone, and the service goes on raising events.
+        /// </summary>
+        private void Deliver(string dhEvent)
+        {
+            try
+            {
+                _handlers?.Invoke(dhEvent);
+            }
+            catch (Exception ex)
+            {
+                var error = global::System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex);
+                global::Windows.ApplicationModel.Core.CoreApplication.MainView.CoreWindow.Dispatcher.Post(error.Throw);
+            }
         }
 
         private static string AppsFile => Path.Combine(PhoneRoot.Path, "service", "apps.txt");
@@ -243,6 +274,13 @@ namespace DeviceHub.ServiceWrapper
         public string GetAllApps()
         {
             return string.Join("#", Apps());
+        }
+
+        /// <summary>The path of an app's icon kept in the service's AppIcons folder, or "" when there is none.</summary>
+        public string GetAppIcon(string productId)
+        {
+            var path = @"c:\Data\SharedData\OEM\Public\Nokia\DeviceHub\AppIcons\" + productId + ".png";
+            return File.Exists(PhoneRoot.Map(path)) ? path : string.Empty;
         }
 
         public string GetAppProductId(string packageName)
@@ -265,7 +303,30 @@ namespace DeviceHub.ServiceWrapper
 
         public int SetConnectAction(string address, string action) => Call("SetConnectAction(" + address + ", " + action + ")");
 
-        public int RemoveWiredHeadset(bool withMicrophone) => Call("RemoveWiredHeadset(" + withMicrophone + ")");
+        /// <summary>Forgets the wired headset: the service removes its device file (eventname wiredheadsetwithmic, or
+        /// wiredheadset) and tells the app with the file's text (an event dropped in root/service/events).</summary>
+        public int RemoveWiredHeadset(bool withMicrophone)
+        {
+            var result = Call("RemoveWiredHeadset(" + withMicrophone + ")");
+            var eventLine = "eventname|" + (withMicrophone ? "wiredheadsetwithmic" : "wiredheadset");
+            var devices = new DeviceHubConfig().GetDeviceHubConfig().Split('|')
+                .Select(entry => entry.Split(new[] { '=' }, 2))
+                .FirstOrDefault(entry => entry.Length == 2 && entry[0] == "deviceFileRoot");
+            var folder = devices == null ? null : PhoneRoot.Map(devices[1]);
+            if (folder != null && Directory.Exists(folder))
+            {
+                foreach (var file in Directory.GetFiles(folder).Where(f => File.ReadAllLines(f).Any(line => line.Trim() == eventLine)))
+                {
+                    var text = File.ReadAllText(file);
+                    File.Delete(file);
+                    var name = "wiredheadset-" + Guid.NewGuid().ToString("N");
+                    var temporary = Path.Combine(PhoneRoot.Folder("service"), name + ".tmp");
+                    File.WriteAllText(temporary, text);
+                    File.Move(temporary, Path.Combine(PhoneRoot.Folder("service", "events"), name));
+                }
+            }
+            return result;
+        }
 
         public int EnableSafeUnpair(ulong address, bool enable) => Call("EnableSafeUnpair(" + address.ToString("X12") + ", " + enable + ")");
 
@@ -295,6 +356,53 @@ namespace DeviceHub.ServiceWrapper
 
         public int LaunchAccessoryAppSetting() => Call("LaunchAccessoryAppSetting()");
 
-        public int StartUpdate(string serialNumber) => Call("StartUpdate(" + serialNumber + ")");
+        /// <summary>
+        /// Starts the dock's firmware update. The service then reports it through DeviceHubEventAll, one
+        /// updateprogressevent a step: "ongoing" at progress 0, 20, ... 100, then "completed"; "failed" as soon as the
+        /// dock of this serial number is no longer connected (no device file of the devices folder says
+        /// usbdockevent, this usbserialnumber and connected|1).
+        /// </summary>
+        public int StartUpdate(string serialNumber)
+        {
+            var result = Call("StartUpdate(" + serialNumber + ")");
+            global::System.Threading.Tasks.Task.Run(() => RunUpdate(serialNumber));
+            return result;
+        }
+
+        private static readonly TimeSpan UpdateStep = TimeSpan.FromMilliseconds(200);
+
+        private void RunUpdate(string serialNumber)
+        {
+            for (var progress = 0; progress <= 100; progress += 20)
+            {
+                global::System.Threading.Thread.Sleep(UpdateStep);
+                if (!IsDockConnected(serialNumber))
+                {
+                    RaiseUpdateProgress(serialNumber, "failed", progress);
+                    return;
+                }
+                RaiseUpdateProgress(serialNumber, "ongoing", progress);
+            }
+            global::System.Threading.Thread.Sleep(UpdateStep);
+            RaiseUpdateProgress(serialNumber, "completed", 100);
+        }
+
+        private void RaiseUpdateProgress(string serialNumber, string status, int progress)
+        {
+            Deliver(string.Join("\n", "eventname|updateprogressevent", "usbserialnumber|" + serialNumber, "updatestatus|" + status, "progress|" + progress));
+        }
+
+        private static bool IsDockConnected(string serialNumber)
+        {
+            var devices = new DeviceHubConfig().GetDeviceHubConfig().Split('|')
+                .Select(entry => entry.Split(new[] { '=' }, 2))
+                .FirstOrDefault(entry => entry.Length == 2 && entry[0] == "deviceFileRoot");
+            if (devices == null) return false;
+            var folder = PhoneRoot.Map(devices[1]);
+            if (!Directory.Exists(folder)) return false;
+            return Directory.GetFiles(folder)
+                .Select(file => File.ReadAllLines(file).Select(line => line.Trim()).ToList())
+                .Any(lines => lines.Contains("eventname|usbdockevent") && lines.Contains("usbserialnumber|" + serialNumber) && lines.Contains("connected|1"));
+        }
     }
 }

@@ -68,6 +68,8 @@ namespace Windows.Storage
         {
             lock (Lock)
             {
+                // Settings kept from a phone root that has since been removed (one test's phone) stay in memory only.
+                if (!Directory.Exists(Root)) return;
                 File.WriteAllText(_settingsFile, LocalSettings.ToJson().ToString());
             }
         }

@@ -334,7 +334,7 @@ namespace Windows.ApplicationModel.Background
     {
         private readonly object _lock = new object();
         private BackgroundTaskCompletedEventHandler _completed;
-        private FileSystemWatcher _watcher;
+        private FileWatch _watcher;
         private Guid _lastRun;
 
         internal BackgroundTaskRegistration(Guid taskId, string name)
@@ -375,11 +375,7 @@ namespace Windows.ApplicationModel.Background
                     _completed += value;
                     if (_watcher != null) return;
                     _lastRun = LastRun();
-                    _watcher = new FileSystemWatcher(BackgroundTaskStore.CompletedFolder, TaskId.ToString("D")) { EnableRaisingEvents = true };
-                    FileSystemEventHandler changed = (s, e) => OnRunEnded();
-                    _watcher.Created += changed;
-                    _watcher.Changed += changed;
-                    _watcher.Renamed += (s, e) => OnRunEnded();
+                    _watcher = new FileWatch(Path.Combine(BackgroundTaskStore.CompletedFolder, TaskId.ToString("D")), OnRunEnded);
                 }
             }
             remove

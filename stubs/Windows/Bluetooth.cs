@@ -31,7 +31,7 @@ namespace Windows.Devices.Bluetooth
 
     public sealed class BluetoothLEDevice : IDisposable
     {
-        private FileSystemWatcher _watcher;
+        private FileWatch _watcher;
         private TypedEventHandler<BluetoothLEDevice, object> _connectionStatusChanged;
         private BluetoothConnectionStatus _lastStatus;
 
@@ -70,16 +70,13 @@ namespace Windows.Devices.Bluetooth
                 if (_watcher == null)
                 {
                     _lastStatus = ConnectionStatus;
-                    _watcher = new FileSystemWatcher(PhoneRoot.Folder("gatt")) { EnableRaisingEvents = true };
-                    FileSystemEventHandler changed = (s, e) =>
+                    _watcher = new FileWatch(LocalFolder, () =>
                     {
                         var status = ConnectionStatus;
                         if (status == _lastStatus) return;
                         _lastStatus = status;
                         _connectionStatusChanged?.Invoke(this, null);
-                    };
-                    _watcher.Created += changed;
-                    _watcher.Deleted += changed;
+                    });
                 }
             }
             remove
@@ -222,7 +219,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
     public sealed class GattCharacteristic
     {
         private readonly string _file;
-        private FileSystemWatcher _watcher;
+        private FileWatch _watcher;
         private TypedEventHandler<GattCharacteristic, GattValueChangedEventArgs> _valueChanged;
         private string _lastWritten;
 
@@ -279,8 +276,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
                 _valueChanged += value;
                 if (_watcher == null)
                 {
-                    _watcher = new FileSystemWatcher(Path.GetDirectoryName(_file), Path.GetFileName(_file)) { EnableRaisingEvents = true };
-                    _watcher.Changed += (s, e) =>
+                    _watcher = new FileWatch(_file, () =>
                     {
                         string text;
                         try { text = File.ReadAllText(_file).Trim(); }
@@ -288,7 +284,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
                         if (text.Length == 0 || text == _lastWritten) return;
                         _lastWritten = text;
                         _valueChanged?.Invoke(this, new GattValueChangedEventArgs(new Windows.Storage.Streams.Buffer(FromHex(text))));
-                    };
+                    });
                 }
             }
             remove

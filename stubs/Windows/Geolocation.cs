@@ -138,7 +138,7 @@ namespace Windows.Devices.Geolocation
         private readonly object _lock = new object();
         private TypedEventHandler<Geolocator, StatusChangedEventArgs> _statusChanged;
         private TypedEventHandler<Geolocator, PositionChangedEventArgs> _positionChanged;
-        private FileSystemWatcher _watcher;
+        private FileWatch _watcher;
         private Timer _settle;
         private bool _used;
         private PositionStatus _reportedStatus = PositionStatus.NotInitialized;
@@ -235,16 +235,7 @@ namespace Windows.Devices.Geolocation
                 _used = true;
                 if (_watcher != null) return;
                 _settle = new Timer(_ => Report());
-                _watcher = new FileSystemWatcher(PhoneRoot.Folder(), "location.txt")
-                {
-                    NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite | NotifyFilters.Size | NotifyFilters.CreationTime,
-                };
-                FileSystemEventHandler changed = (s, e) => _settle?.Change(100, Timeout.Infinite);
-                _watcher.Created += changed;
-                _watcher.Changed += changed;
-                _watcher.Deleted += changed;
-                _watcher.Renamed += (s, e) => _settle?.Change(100, Timeout.Infinite);
-                _watcher.EnableRaisingEvents = true;
+                _watcher = new FileWatch(Path.Combine(PhoneRoot.Folder(), "location.txt"), () => _settle?.Change(100, Timeout.Infinite));
             }
             // Tracking starts: the service reports Initializing, then what it finds.
             Task.Run(() =>

@@ -62,7 +62,7 @@ namespace Windows.Networking.Connectivity
     {
         private static readonly object Lock = new object();
         private static NetworkStatusChangedEventHandler _networkStatusChanged;
-        private static FileSystemWatcher _watcher;
+        private static FileWatch _watcher;
         private static Timer _settle;
         private static string _lastConnected;
 
@@ -99,16 +99,7 @@ namespace Windows.Networking.Connectivity
                     if (_watcher != null) return;
                     _lastConnected = File.Exists(ConnectedFile) ? File.ReadAllText(ConnectedFile).Trim() : string.Empty;
                     _settle = new Timer(_ => Check());
-                    _watcher = new FileSystemWatcher(PhoneRoot.Folder("wifi"), "connected.txt")
-                    {
-                        NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite | NotifyFilters.Size | NotifyFilters.CreationTime,
-                    };
-                    FileSystemEventHandler changed = (s, e) => _settle?.Change(100, Timeout.Infinite);
-                    _watcher.Created += changed;
-                    _watcher.Changed += changed;
-                    _watcher.Deleted += changed;
-                    _watcher.Renamed += (s, e) => _settle?.Change(100, Timeout.Infinite);
-                    _watcher.EnableRaisingEvents = true;
+                    _watcher = new FileWatch(Path.Combine(PhoneRoot.Folder("wifi"), "connected.txt"), () => _settle?.Change(100, Timeout.Infinite));
                 }
             }
             remove

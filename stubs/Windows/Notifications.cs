@@ -388,6 +388,13 @@ namespace Windows.UI.StartScreen
             if (string.IsNullOrEmpty(tileId)) throw new ArgumentException("The parameter is incorrect.", nameof(tileId));
         }
 
+        /// <summary>The arguments a pinned tile launches the app with, as the phone passes them; null when not pinned.</summary>
+        internal static string ArgumentsOf(string tileId)
+        {
+            var file = FileOf(tileId);
+            return File.Exists(file) ? (string)JObject.Parse(File.ReadAllText(file))["Arguments"] : null;
+        }
+
         public static bool Exists(string tileId)
         {
             CheckId(tileId);

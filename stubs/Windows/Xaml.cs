@@ -301,6 +301,10 @@ namespace Windows.UI.Xaml
 
         internal void RaiseTapped(TappedRoutedEventArgs e) => Tapped?.Invoke(this, e);
 
+        internal void RaiseHolding(HoldingRoutedEventArgs e) => Holding?.Invoke(this, e);
+
+        internal void RaiseKeyUp(KeyRoutedEventArgs e) => KeyUp?.Invoke(this, e);
+
         internal void RaiseGotFocus(RoutedEventArgs e) => GotFocus?.Invoke(this, e);
 
         internal void RaiseLostFocus(RoutedEventArgs e) => LostFocus?.Invoke(this, e);
@@ -312,10 +316,19 @@ namespace Windows.UI.Xaml
 
         public string Name { get; set; }
 
-        /// <summary>The data context: the element's own, else its parent's, as the platform inherits it.</summary>
+        /// <summary>The data context: the element's own, else that of the nearest element it is in (through a flyout,
+        /// the element the flyout is attached to), as the platform inherits it.</summary>
         public object DataContext
         {
-            get => _dataContext ?? (XamlParent as FrameworkElement)?.DataContext;
+            get
+            {
+                if (_dataContext != null) return _dataContext;
+                for (var parent = XamlParent; parent != null; parent = parent.XamlParent)
+                {
+                    if (parent is FrameworkElement element) return element.DataContext;
+                }
+                return null;
+            }
             set => _dataContext = value;
         }
 
@@ -328,6 +341,8 @@ namespace Windows.UI.Xaml
         public double Width { get; set; } = double.NaN;
 
         public double Height { get; set; } = double.NaN;
+
+        public double MinHeight { get; set; }
 
         public Thickness Margin { get; set; }
 
@@ -345,6 +360,9 @@ namespace Windows.UI.Xaml
 
         /// <summary>Named elements of the .xaml this element was built from, in the order they stand there.</summary>
         internal List<KeyValuePair<string, object>> XamlNames { get; set; }
+
+        /// <summary>The {Binding} attributes of this element (see XamlLoader.cs), or null.</summary>
+        internal List<DeviceHub.Stubs.XamlBinding> XamlBindings { get; set; }
 
         internal bool IsLoaded { get; set; }
 
@@ -376,8 +394,12 @@ namespace Windows.UI.Xaml
 
     public class FrameworkTemplate : DependencyObject
     {
-        /// <summary>The template's markup as the .xaml holds it; nothing is built from it.</summary>
+        /// <summary>The template's markup as the .xaml holds it.</summary>
         internal global::System.Xml.Linq.XElement Markup { get; set; }
+
+        /// <summary>Builds the markup for one item, with the item as its data context (set by XamlLoader); a list
+        /// builds one per item it shows.</summary>
+        internal Func<object, object> Build { get; set; }
     }
 
     public sealed class DataTemplate : FrameworkTemplate

@@ -188,8 +188,13 @@ namespace Windows.UI.Xaml.Controls.Primitives
 
         private bool _isOpen;
 
-        /// <summary>The flyout an element carries (the XAML attached property FlyoutBase.AttachedFlyout).</summary>
-        public static void SetAttachedFlyout(FrameworkElement element, FlyoutBase value) => element.SetValue(AttachedFlyoutProperty, value);
+        /// <summary>The flyout an element carries (the XAML attached property FlyoutBase.AttachedFlyout); its items take
+        /// the element's data context.</summary>
+        public static void SetAttachedFlyout(FrameworkElement element, FlyoutBase value)
+        {
+            element.SetValue(AttachedFlyoutProperty, value);
+            if (value != null) value.XamlParent = element;
+        }
 
         public static void ShowAttachedFlyout(FrameworkElement flyoutOwner)
         {
@@ -197,6 +202,7 @@ namespace Windows.UI.Xaml.Controls.Primitives
             if (flyout == null) throw new ArgumentException("The element has no attached flyout.", nameof(flyoutOwner));
             if (flyout._isOpen) return;
             flyout._isOpen = true;
+            XamlTree.RefreshBindings(flyout);
             PhoneRoot.Print(flyout.Describe());
             OpenDialogs.Open(flyout);
         }
@@ -507,7 +513,7 @@ namespace Windows.UI.Xaml.Controls
         {
             if (!CanGoBack) throw new InvalidOperationException("The frame cannot go back.");
             var entry = BackStack[BackStack.Count - 1];
-            if (Go(entry.SourcePageType, entry.Parameter, NavigationMode.Back)) BackStack.RemoveAt(BackStack.Count - 1);
+            Go(entry.SourcePageType, entry.Parameter, NavigationMode.Back);
         }
 
         private bool Go(Type pageType, object parameter, NavigationMode mode)
@@ -524,11 +530,14 @@ namespace Windows.UI.Xaml.Controls
             page.Frame = this;
             Keep(page);
 
+            // As on the platform, the back stack is up to date before the pages hear of the navigation: the page
+            // left can take itself off it in OnNavigatedFrom, the new page finds its depth in OnNavigatedTo.
+            if (mode == NavigationMode.New && _current != null) BackStack.Add(_current);
+            if (mode == NavigationMode.Back) BackStack.RemoveAt(BackStack.Count - 1);
             if (oldPage != null)
             {
                 oldPage.DoNavigatedFrom(new NavigationEventArgs(page, parameter, pageType, mode));
             }
-            if (mode == NavigationMode.New && _current != null) BackStack.Add(_current);
             _current = new PageStackEntry(pageType, parameter);
             Content = page;
             var args = new NavigationEventArgs(page, parameter, pageType, mode);
@@ -719,7 +728,7 @@ namespace Windows.UI.Xaml.Controls
     {
         private object _itemsSource;
 
-        internal override IEnumerable<object> XamlChildren => Items;
+        internal override IEnumerable<object> XamlChildren => (IEnumerable<object>)Containers ?? Items;
 
         public ItemsControl()
         {
@@ -744,6 +753,41 @@ namespace Windows.UI.Xaml.Controls
 
         /// <summary>The items the list shows.</summary>
         internal IList<object> ViewItems => _itemsSource is IEnumerable source ? source.Cast<object>().ToList() : Items.ToList();
+
+        private readonly Dictionary<object, object> _containers = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+
+        /// <summary>With an item template: the element it built for each item shown (the item its data context), in
+        /// order; those of items no longer shown are dropped. Without one: null.</summary>
+        internal IList<object> Containers
+        {
+            get
+            {
+                if (ItemTemplate?.Build == null) return null;
+                var items = ViewItems;
+                foreach (var gone in _containers.Keys.Where(key => !items.Any(item => ReferenceEquals(item, key))).ToList())
+                {
+                    var container = _containers[gone];
+                    _containers.Remove(gone);
+                    XamlTree.Detach(this, container);
+                }
+                var shown = new List<object>();
+                foreach (var item in items.Where(item => item != null))
+                {
+                    if (!_containers.TryGetValue(item, out var container))
+                    {
+                        container = ItemTemplate.Build(item);
+                        if (container == null) continue;
+                        _containers[item] = container;
+                        XamlTree.Attach(this, container);
+                    }
+                    shown.Add(container);
+                }
+                return shown;
+            }
+        }
+
+        /// <summary>The element the item template built for an item, or null.</summary>
+        internal object ContainerFor(object item) => item != null && Containers != null && _containers.TryGetValue(item, out var container) ? container : null;
 
         private void OnSourceChanged(object sender, global::System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => OnItemsChanged();
 
@@ -938,12 +982,17 @@ namespace Windows.UI.Xaml.Controls
 
         public IList<MenuFlyoutItemBase> Items { get; }
 
-        internal override string Describe() => "menu: " + string.Join(" ", Items.OfType<MenuFlyoutItem>().Select((item, i) => "[" + i + "] " + item.Text));
+        internal override IEnumerable<object> XamlChildren => Items;
+
+        /// <summary>The items a person sees: the visible ones, numbered from 0.</summary>
+        private List<MenuFlyoutItem> Shown => Items.OfType<MenuFlyoutItem>().Where(item => item.Visibility == Visibility.Visible).ToList();
+
+        internal override string Describe() => "menu: " + string.Join(" ", Shown.Select((item, i) => "[" + i + "] " + item.Text));
 
         internal override bool Choose(int index)
         {
             if (index < 0) return true;
-            var items = Items.OfType<MenuFlyoutItem>().ToList();
+            var items = Shown;
             if (index >= items.Count) return false;
             items[index].RaiseClick();
             return true;

@@ -4,16 +4,20 @@
 // launch arguments a toast or tile passes), shows the window, then takes the person's typed commands on standard
 // input, one a line, each once the UI thread has run all the work queued so far, until end of input or `quit`; then
 // the app leaves the screen and is suspended. The commands are the screen and the finger:
-//   screen              the current page's type and each named element: type, text, checked, enabled, visibility, items
+//   screen              the current page's type and each named element: type, text, checked, value, enabled, visibility, items
 //   tap NAME            Click for buttons, app-bar buttons, check boxes, hyperlinks; else Tapped (bubbling up)
-//   type NAME TEXT      text into a TextBox (TextChanged)
+//   hold NAME           a long press: Holding (bubbling up), e.g. to open an item's menu
+//   type NAME TEXT      text into a TextBox (TextChanged, then KeyUp for the last key)
 //   toggle NAME         a ToggleSwitch (Toggled)
+//   toggle NAME INDEX   the check box of an item of a list (its template's CheckBox, two-way bound to the item)
 //   pick NAME INDEX     an item of a list, grid, combo box or pivot (SelectionChanged; ItemClick where enabled)
 //   answer N            the N-th command of the open message dialog, content dialog or menu
 //   back                the hardware back button (closes an open dialog with its cancel command)
 //   hide / show         the window goes out of sight and back (VisibilityChanged)
 //   quit                ends the session
-// A NAME is an x:Name of the page; an element of a user control on it is also OUTER.NAME.
+// A NAME is an x:Name of the page; an element of a user control on it is also OUTER.NAME; the element a list's item
+// template built for its I-th item is LIST[I], and the names inside it LIST[I].NAME. Bound values ({Binding}) are
+// read again before each command.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,6 +67,8 @@ namespace DeviceHub.Stubs
             _exitRequested = false;
             Window.Reset();
             HardwareButtons.Reset();
+            // The phone's image carries the OEM's shared public folder, which the app opens on start.
+            Directory.CreateDirectory(PhoneRoot.Map(@"c:\Data\SharedData\OEM\Public\Nokia"));
 
             Application app = null;
             try
@@ -107,7 +113,9 @@ namespace DeviceHub.Stubs
         {
             if (args.Length >= 2 && args[0] == "--tile")
             {
-                return new LaunchActivatedEventArgs(args[1], string.Join(" ", args.Skip(2)));
+                // Without ARGS the tile launches with the arguments it was pinned with.
+                var tileArguments = args.Length > 2 ? string.Join(" ", args.Skip(2)) : global::Windows.UI.StartScreen.SecondaryTile.ArgumentsOf(args[1]) ?? string.Empty;
+                return new LaunchActivatedEventArgs(args[1], tileArguments);
             }
             var text = string.Join(" ", args);
             if (args.Length == 1 && IsUri(text))
@@ -185,6 +193,8 @@ namespace DeviceHub.Stubs
             var verb = words[0];
             var name = words.Length > 1 ? words[1] : null;
             var rest = words.Length > 2 ? words[2] : null;
+            // The screen shows what its bindings read now.
+            XamlTree.RefreshBindings(Window.Current.Content);
             switch (verb)
             {
                 case "screen":
@@ -203,6 +213,7 @@ namespace DeviceHub.Stubs
                     Answer(name);
                     return;
                 case "tap":
+                case "hold":
                 case "type":
                 case "toggle":
                 case "pick":
@@ -228,12 +239,13 @@ namespace DeviceHub.Stubs
                         return;
                     }
                     if (verb == "tap") Tap(element);
+                    else if (verb == "hold") Hold(element);
                     else if (verb == "type") Type(name, element, rest ?? string.Empty);
-                    else if (verb == "toggle") Toggle(name, element);
+                    else if (verb == "toggle") Toggle(name, element, rest);
                     else Pick(name, element, rest);
                     return;
                 default:
-                    Say("error: unknown command " + verb + " (screen, tap, type, toggle, pick, answer, back, hide, show, quit)");
+                    Say("error: unknown command " + verb + " (screen, tap, hold, type, toggle, pick, answer, back, hide, show, quit)");
                     return;
             }
         }
@@ -266,6 +278,18 @@ namespace DeviceHub.Stubs
             {
                 // A user control built from its own .xaml: its names are its own, reached through it.
                 inner = prefix + (string.IsNullOrEmpty(name) ? component.GetType().Name : name) + ".";
+            }
+            if (node is ItemsControl list && list.Containers != null)
+            {
+                // What a list's item template built for each item: LIST[I], its names LIST[I].NAME.
+                var containers = list.Containers;
+                for (var i = 0; i < containers.Count; i++)
+                {
+                    var key = prefix + (string.IsNullOrEmpty(name) ? list.GetType().Name : name) + "[" + i + "]";
+                    found.Add(new KeyValuePair<string, object>(key, containers[i]));
+                    Walk(containers[i], key + ".", found, true);
+                }
+                return;
             }
             foreach (var child in XamlTree.Children(node))
             {
@@ -311,12 +335,12 @@ namespace DeviceHub.Stubs
             switch (element)
             {
                 case Selector selector:
-                    var items = selector.ViewItems.Select(ItemText).ToList();
+                    var items = selector.ViewItems.Select(item => ShownText(selector, item) + ItemCheck(selector, item)).ToList();
                     parts.Add("items=[" + string.Join(" | ", items) + "]");
                     parts.Add("selected=" + selector.SelectedIndex);
                     break;
                 case ItemsControl itemsControl:
-                    parts.Add("items=[" + string.Join(" | ", itemsControl.ViewItems.Select(ItemText)) + "]");
+                    parts.Add("items=[" + string.Join(" | ", itemsControl.ViewItems.Select(item => ShownText(itemsControl, item))) + "]");
                     break;
                 case ToggleSwitch toggleSwitch:
                     parts.Add("on=" + toggleSwitch.IsOn);
@@ -340,6 +364,9 @@ namespace DeviceHub.Stubs
                 case ProgressRing ring:
                     parts.Add("active=" + ring.IsActive);
                     break;
+                case RangeBase range:
+                    parts.Add("value=" + range.Value);
+                    break;
                 case Image image:
                     parts.Add("source=" + (image.Source?.ToString() ?? "none"));
                     break;
@@ -352,6 +379,14 @@ namespace DeviceHub.Stubs
                 parts.Add(visibility);
             }
             return string.Join("  ", parts);
+        }
+
+        /// <summary>What a list shows of an item: the text of what its item template built, else the item's own.</summary>
+        private static string ShownText(ItemsControl list, object item)
+        {
+            var container = list.ContainerFor(item);
+            var text = container == null ? string.Empty : Text(container);
+            return text.Length > 0 ? text : ItemText(item);
         }
 
         private static string Text(object element) => XamlTree.TextOf(element).Replace("\r", " ").Replace("\n", " ");
@@ -389,6 +424,17 @@ namespace DeviceHub.Stubs
             }
         }
 
+        /// <summary>A long press: Holding starts at the element and goes up until one handles it.</summary>
+        private static void Hold(object element)
+        {
+            if (element is Control control) Focus(control);
+            var args = new HoldingRoutedEventArgs { OriginalSource = element };
+            for (var current = element as DependencyObject; current != null && !args.Handled; current = current.XamlParent)
+            {
+                (current as UIElement)?.RaiseHolding(args);
+            }
+        }
+
         private static void Type(string name, object element, string text)
         {
             if (!(element is TextBox textBox))
@@ -398,10 +444,21 @@ namespace DeviceHub.Stubs
             }
             Focus(textBox);
             textBox.Text = text;
+            // The keys are let go as the text goes in: KeyUp for the last one (a letter's, digit's or space's key code
+            // is its upper-case character; any other key counts as none).
+            if (text.Length == 0) return;
+            var last = char.ToUpperInvariant(text[text.Length - 1]);
+            var key = (last >= 'A' && last <= 'Z') || (last >= '0' && last <= '9') || last == ' ' ? last : 0;
+            textBox.RaiseKeyUp(new KeyRoutedEventArgs((Windows.System.VirtualKey)key) { OriginalSource = textBox });
         }
 
-        private static void Toggle(string name, object element)
+        private static void Toggle(string name, object element, string indexText)
         {
+            if (indexText != null && element is ItemsControl list)
+            {
+                ToggleItem(name, list, indexText);
+                return;
+            }
             switch (element)
             {
                 case ToggleSwitch toggleSwitch:
@@ -416,6 +473,51 @@ namespace DeviceHub.Stubs
                     Say("error: " + name + " is a " + element.GetType().Name + ", not a ToggleSwitch");
                     return;
             }
+        }
+
+        /// <summary>The property of an item that its template's check box is bound to two-way (IsChecked="{Binding
+        /// P, Mode=TwoWay}"), or null where the template has none.</summary>
+        private static string ToggleBinding(ItemsControl list)
+        {
+            var markup = list.ItemTemplate?.Markup;
+            if (markup == null) return null;
+            foreach (var box in markup.Descendants())
+            {
+                var value = (string)box.Attribute("IsChecked") ?? (string)box.Attribute("IsOn");
+                if (value == null || !value.StartsWith("{Binding", StringComparison.Ordinal) || !value.Contains("Mode=TwoWay")) continue;
+                var path = value.Substring("{Binding".Length).TrimEnd('}').Split(',')[0].Trim();
+                if (path.StartsWith("Path=", StringComparison.Ordinal)) path = path.Substring("Path=".Length).Trim();
+                return path.Length > 0 ? path : null;
+            }
+            return null;
+        }
+
+        /// <summary>" [x]" or " [ ]": an item's check box, where the list's template has one.</summary>
+        private static string ItemCheck(ItemsControl list, object item)
+        {
+            var path = ToggleBinding(list);
+            var property = path == null || item == null ? null : item.GetType().GetProperty(path);
+            if (property == null) return string.Empty;
+            return property.GetValue(item) is true ? " [x]" : " [ ]";
+        }
+
+        /// <summary>A finger on the check box of an item: the item's property it is bound to two-way flips.</summary>
+        private static void ToggleItem(string name, ItemsControl list, string indexText)
+        {
+            var items = list.ViewItems;
+            if (!int.TryParse(indexText, out var index) || index < 0 || index >= items.Count)
+            {
+                Say("error: " + name + " has " + items.Count + " items; toggle " + name + " INDEX (0 to " + (items.Count - 1) + ")");
+                return;
+            }
+            var path = ToggleBinding(list);
+            var property = path == null ? null : items[index]?.GetType().GetProperty(path);
+            if (property == null || !property.CanWrite || (property.PropertyType != typeof(bool) && property.PropertyType != typeof(bool?)))
+            {
+                Say("error: the items of " + name + " have no check box");
+                return;
+            }
+            property.SetValue(items[index], !(property.GetValue(items[index]) is true));
         }
 
         private static void Pick(string name, object element, string indexText)

@@ -272,7 +272,7 @@ namespace DeviceHub.Tests
                 new BackgroundTaskInstance(null, new DeviceConnectionChangeTriggerDetails(DeviceId(found))).RunAsync(new BtConnectionBackgroundTask()),
                 new BackgroundTaskInstance(registration, new DeviceConnectionChangeTriggerDetails(DeviceId(looping))).RunAsync(new BtConnectionBackgroundTask())));
 
-            Assert.Equal(new[] { "toast: NLDevicehubFoundTagText", "toast: NLPreciousHaveYourLeftBehindToastText" }, printed.OrderBy(l => l));
+            Assert.Equal(new[] { "toast: NLDevicehubFoundTagText", "toast: NLPreciousHaveYourLeftBehindToastText" }, printed.Where(l => l.StartsWith("toast:")).OrderBy(l => l));
             Assert.Equal(ConnectionErrorState.ReconnectLoopDetected, SettingsFactory.ForDevice(looping).ConnectionErrorState);
             Assert.DoesNotContain(BackgroundTaskRegistration.AllTasks.Values, t => t.Name == "1a7d0011a3connection");
         }

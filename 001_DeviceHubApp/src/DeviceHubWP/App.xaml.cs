@@ -8,7 +8,6 @@ using Windows.UI.Xaml.Navigation;
 using Windows.UI.Popups;
 using Windows.Storage;
 using Windows.System;
-using Windows.Networking.PushNotifications;
 using Windows.Devices.Bluetooth;
 using Windows.Devices.Enumeration;
 using Windows.UI.Core;
@@ -18,6 +17,7 @@ using Windows.Foundation;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
 using Windows.UI.Xaml.Media.Animation;
 using DeviceHub.ServiceUpdater;
+using DeviceHub.ServiceWrapper;
 using System.Threading.Tasks;
 using System.Linq;
 using Windows.Storage.Streams;
@@ -28,7 +28,6 @@ using Common.Gatt;
 using DeviceHub.Tasks;
 using DeviceHub.App.ViewModels;
 using DeviceHub.Tasks.Tiles;
-using Animation = Common.Utils.Animation;
 using System.Runtime.InteropServices.WindowsRuntime;
 
 namespace DeviceHubWP

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Common;
 using Common.Models;
 using Common.Utils;
 using DeviceHub.App.Common;
@@ -199,6 +200,68 @@ namespace DeviceHub.App.Pages
             get { return this.defaultViewModel; }
         }
 
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            Tracer.Trace(">>>");
+            this.navigationHelper.OnNavigatedTo(e);
+
+            // The radio's connection manager both runs the inquiry and reports what it finds;
+            // only accessories the service knows are listed.
+            var connectionManager = Helper.BtConnectionManager;
+            _discovery = new DeviceDiscovery(connectionManager, connectionManager);
+            _discovery.IsSupportedDevice = FilterOutNonLumiaAccessories;
+            DiscoveredDevicesList.ItemsSource = _discovery.DiscoveredDevices;
+
+            StartDiscovery();
+            Tracer.Trace("<<<");
+        }
+
+        private void OnNearbyAccessoryTapped(object sender, TappedRoutedEventArgs e)
+        {
+            var device = (sender as FrameworkElement)?.DataContext as BaseDevice;
+            if (device == null || _isPairingOngoing)
+            {
+                return;
+            }
+
+            // The page goes back once the accessory shows up as paired (NavigationController).
+            _isPairingOngoing = true;
+            NavigationController.WaitForDevicePairing(device.BluetoothAddress);
+            device.InAppPairingCompleted += OnPairingCompleted;
+            device.Pair();
+        }
+
+        private void OnPairingCompleted(object sender, PairingCompletedEventArgs e)
+        {
+            var device = (BaseDevice)sender;
+            device.InAppPairingCompleted -= OnPairingCompleted;
+            _isPairingOngoing = false;
+
+            // On success the phone's service writes the accessory's device file, and the navigation
+            // controller opens its first-time setup (or goes back) once it shows up as paired. A
+            // refused pairing opens the error page of the accessory's kind.
+            if (e.HResult == 0)
+            {
+                _pairedDevice = device;
+                return;
+            }
+
+            Tracer.Trace("Pairing failed: " + e.HResult.ToString("X"));
+            var parameters = new Dictionary<string, object>
+            {
+                { "device", device.AccessoryId },
+                { "command", e.Name },
+            };
+            if (device.AccessoryId == AccessoryId.WirelessCharger)
+            {
+                Frame.Navigate(typeof(WirelessCharger.Pages.PairingErrorPage), parameters);
+            }
+            else
+            {
+                Frame.Navigate(typeof(TreasureTag.Pages.PairingErrorPage), parameters);
+            }
+        }
+
         private void NavigationHelper_LoadState(object sender, LoadStateEventArgs e)
         {
         }
@@ -218,9 +281,9 @@ namespace DeviceHub.App.Pages
                 if (e.FirstTimeUse)
                 {
                     // The user is paring the device for the first time.
-                    var dialog = new MessageDialog(ResourceHelper.GetString("PairingRequestFirstTimeUseMessage"),
-                        ResourceHelper.GetString("PairingRequestTitle"));
-                    dialog.Commands.Add(new UICommand(ResourceHelper.GetString("OKButtonLabel"),
+                    var dialog = new MessageDialog(LocalizationManager.GetString("PairingRequestFirstTimeUseMessage"),
+                        LocalizationManager.GetString("PairingRequestTitle"));
+                    dialog.Commands.Add(new UICommand(LocalizationManager.GetString("OKButtonLabel"),
                         delegate { device.Pair(); }));
                     var asyncOperation = dialog.ShowAsync();
                     await asyncOperation;
@@ -284,7 +347,7 @@ namespace DeviceHub.App.Pages
 
         private bool FilterOutNonLumiaAccessories(string name)
         {
-            foreach (var accessory in ServiceConfiguration.KnownDevices.Values)
+            foreach (var accessory in DeviceHubWP.App.ServiceConfiguration.KnownDevices.Values)
             {
                 // Both strings are lowercased so that matching ignores case. Any known name that
                 // appears inside the accessory name counts as a match.

@@ -16,6 +16,8 @@ namespace DeviceHub.App.Pages
     using global::Common.Models;
     using System.ComponentModel;
     using global::Common.Converters;
+    using DeviceHub.ServiceWrapper;
+    using Utils = DeviceHub.App.Utils;
 
     public sealed partial class FirmwareUpdatePage : Page, INotifyPropertyChanged
     {
@@ -438,6 +440,7 @@ namespace DeviceHub.App.Pages
             {
                 FirmwareUpdateResult updateResult = await firmwareHelper.IsFirmwareUpdateRequiredAndMandatory( Device.Properties );
                 IsUpdateRequired = updateResult.IsRequired;
+                IsUpdateMandatory = updateResult.IsMandatory;
 
                 // This is awaited before any UiState assignment in this method, because the Idle
                 // layout formats the "includes" text from this version.

@@ -35,6 +35,15 @@ namespace DeviceHub.App.Pages
         private global::Common.Models.Device _device;
         private FtuViewModel _ftuViewModel;
 
+        public FtuPage()
+        {
+            this.InitializeComponent();
+            this.navigationHelper = new NavigationHelper(this);
+            this.navigationHelper.LoadState += this.NavigationHelper_LoadState;
+            this.navigationHelper.SaveState += this.NavigationHelper_SaveState;
+            this.Loaded += this.FtuPage_Loaded;
+        }
+
         /// <summary>
         /// NavigationHelper is used on each page to aid in navigation and 
         /// process lifetime management
@@ -94,7 +103,7 @@ namespace DeviceHub.App.Pages
             this.navigationHelper.OnNavigatedTo(e);
 
             _device = e.Parameter as global::Common.Models.Device;
-            if (_device == null )
+            if (_ftuViewModel == null)
             {
                 _ftuViewModel = new FtuViewModel(_device);
             }
@@ -157,6 +166,7 @@ namespace DeviceHub.App.Pages
                     }
                     else // or the application is opened from tag and hasn't been updated
                     {
+                        global::Common.Models.FirstTimeUse.SetFtuStarted(_device.BluetoothAddress);
                         NavigationController.NavigateToDeviceSpecificPage(DeviceHubWP.App.RpcInterface, _device, "Use");
                     }
                 }

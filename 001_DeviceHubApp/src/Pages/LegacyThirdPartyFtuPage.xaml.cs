@@ -5,7 +5,6 @@ using Windows.UI.Xaml.Navigation;
 using Common;
 using Common.Models;
 using Common.Utils;
-using Microsoft.Phone.AccessoryManager.AbstractionLayer.UI;
 using DeviceHub.App.Common;
 using Windows.UI.Xaml.Input;
 using Windows.System;
@@ -23,6 +22,7 @@ namespace DeviceHub.App.Pages
             Loaded += LegacyThirdPartyFtuPage_Loaded;
 
             this.InitializeComponent();
+            this.navigationHelper = new NavigationHelper(this);
         }
 
         private void LegacyThirdPartyFtuPage_Loaded(
@@ -75,7 +75,6 @@ namespace DeviceHub.App.Pages
         {
             TelemetryClient.Current.WriteInfo(TelemetryEventNames.PageNavigatedTo, new { PageName = this.GetType().Name });
 
-            this.NavigationHelper.OnNavigatedTo(e);
             this.navigationHelper.OnNavigatedTo(e);
             this._device = e.Parameter as Device;
 

@@ -243,6 +243,10 @@ namespace DeviceHub.App.Pages
             }
         }
 
+        private void SetFindPivotConnectColors()
+        {
+        }
+
         private void OnMapTapped(object sender, TappedRoutedEventArgs e)
         {
             if (this.Map.IsMapEnabled)

@@ -55,7 +55,7 @@ namespace DeviceHub.App.Pages
 
         private void OnBluetoothRadioStatePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            IsBluetoothOn = _bluetoothRadioState.ConnectionStatus == BluetoothRadioState.Status.ON;
+            IsBluetoothOn = _bluetoothRadioState.ConnectionStatus == BluetoothRadioState.Status.On;
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace DeviceHub.App.Pages
             // the subscription is still picked up by the read below.
             _bluetoothRadioState.PropertyChanged += OnBluetoothRadioStatePropertyChanged;
 
-            IsBluetoothOn = _bluetoothRadioState.ConnectionStatus == BluetoothRadioState.Status.ON;
+            IsBluetoothOn = _bluetoothRadioState.ConnectionStatus == BluetoothRadioState.Status.On;
         }
 
         // This function rescans the paired devices

@@ -1,4 +1,3 @@
-using DeviceHub.Common.Utils;
 using Common.Models;
 using System.Diagnostics;
 using System;
@@ -14,10 +13,7 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
-using DeviceHub.Common.Service;
 using System.Threading.Tasks;
-using ViewModels;
-using DeviceHub.Common.Storage;
 using System.ComponentModel;
 using Utils;
 using System.Globalization;
@@ -119,6 +115,21 @@ namespace DeviceHub.App.Pages
                 "Device.DeviceState changed".Trace();
                 SetLastSeenInfoEnabled();
             }
+        }
+
+        /// <summary>
+        /// The map shows the device: its type, whether it is connected and where it was last seen.
+        /// The last seen place and time are shown while the device is not connected.
+        /// </summary>
+        private void SetLastSeenInfoEnabled()
+        {
+            Map.AccessoryId = _device.AccessoryId;
+            Map.DeviceClass = _device.DeviceClass;
+            Map.BackgroundBrush = _device.BubbleBrush;
+            Map.IsConnected = _device.IsConnected;
+            Map.TouchEnabled = true;
+            Map.LastSeenInfo = _device.LastSeenInformation;
+            Map.LastSeenInfoEnabled = !_device.IsConnected;
         }
 
         private async void OnMyLocationButtonClick(object sender, RoutedEventArgs e)

@@ -13,7 +13,6 @@ using Common.Converters;
 using Common.Models;
 using Common.Utils;
 using Windows.UI.Xaml.Navigation;
-using Microsoft.Diagnostics.Tracing;
 using System.Linq;
 using DeviceHub.App.Utils;
 
@@ -34,6 +33,13 @@ namespace DeviceHub.App.Pages
         private Dictionary<string, Object> _parameters;
         private NavigationHelper navigationHelper;
         private bool _initialized;
+
+        public SelectApplicationPage()
+        {
+            this.InitializeComponent();
+            this.navigationHelper = new NavigationHelper(this);
+            this.Loaded += this.SelectApplicationPage_Loaded;
+        }
 
         /// <summary>
         /// Helper that allows pages to be swapped using the back and forward keys.

@@ -6,7 +6,6 @@ namespace DeviceHub.App.Pages
 
     using DeviceHub.App.Common;
     using DeviceHub.Tasks.Tiles;
-    using DeviceHub.Tasks.Notifications;
 
     using System.Diagnostics;
 

@@ -936,13 +936,14 @@ namespace DeviceHub.App.UserControls
                     // Unknown paired accessory. Fallback to defaults
                     if (this.DeviceClass != null)
                     {
-                        // HandsFree uses the with-mic image and Headset the no-mic image. Any
-                        // other major class uses the generic image.
-                        if (DeviceClass.DeviceMajor == ClassOfDevice.ClassOfDeviceMajorType.HandsFree)
+                        // A hands-free audio device uses the with-mic image and a headset the
+                        // no-mic image (their audio minor classes). Any other class uses the
+                        // generic image.
+                        if (DeviceClass.DeviceMinor == nameof(ClassOfDevice.ClassOfDeviceMinorAudioType.COD_AUDIO_MINOR_HANDS_FREE))
                         {
                             uri = "ms-appx:///Assets/VisualAssets/Find_Generic_AudioWithMic.png";
                         }
-                        else if (DeviceClass.DeviceMajor == ClassOfDevice.ClassOfDeviceMajorType.Headset)
+                        else if (DeviceClass.DeviceMinor == nameof(ClassOfDevice.ClassOfDeviceMinorAudioType.COD_AUDIO_MINOR_HEADSET))
                         {
                             uri = "ms-appx:///Assets/VisualAssets/Find_Generic_AudioNoMic.png";
                         }

@@ -23,6 +23,15 @@ namespace DeviceHub.App.UserControls
 
         public ObservableCollection<ApplicationListItem> SelectedApplications { get; set; }
 
+        public ApplicationGridControl()
+        {
+            this.InitializeComponent();
+            SelectedApplications = new ObservableCollection<ApplicationListItem>();
+            // The grid binds to SelectedApplications on this control, not to the page's device.
+            TitlePanel.DataContext = this;
+            this.Loaded += ApplicationGridControl_Loaded;
+        }
+
         private static void TitlePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var instance = d as ApplicationGridControl;

@@ -1,4 +1,3 @@
-using DeviceHub.App.Resources;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using Windows.UI.Xaml;

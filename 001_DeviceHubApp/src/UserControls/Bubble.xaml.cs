@@ -8,8 +8,6 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
-using DeviceHub.App.Resources;
-using Windows.ApplicationModel.Store;
 using Windows.Devices.Geolocation;
 
 namespace DeviceHub.App.UserControls
@@ -36,6 +34,11 @@ namespace DeviceHub.App.UserControls
         /// which bubble was tapped.
         /// </summary>
         public event RoutedEventHandler ConnectClick; 
+
+        public Bubble()
+        {
+            this.InitializeComponent();
+        }
 
         public Visibility ConnectButtonVisibility
         {
@@ -107,13 +110,13 @@ namespace DeviceHub.App.UserControls
 
         private void OnLocatorStatusChanged(Geolocator sender, StatusChangedEventArgs args)
         {
-            Common.Utils.Tracer.Trace($"Bubble OnLocatorStatusChanged: {args.Status}");
+            global::Common.Utils.Tracer.Trace($"Bubble OnLocatorStatusChanged: {args.Status}");
             // StatusChanged can arrive off the UI thread, hence the dispatch before touching the
             // panels. Statuses other than Ready and Disabled leave the panels unchanged.
             switch (args.Status)
             {
                 case PositionStatus.Ready:
-                    Common.Utils.Execute.OnUiThread(() =>
+                    global::Common.Utils.Execute.OnUiThread(() =>
                     {
                         LocationOnPanel.Visibility = Visibility.Visible;
                         LocationOffPanel.Visibility = Visibility.Collapsed;
@@ -121,7 +124,7 @@ namespace DeviceHub.App.UserControls
                     break;
 
                 case PositionStatus.Disabled:
-                    Common.Utils.Execute.OnUiThread(() =>
+                    global::Common.Utils.Execute.OnUiThread(() =>
                     {
                         LocationOnPanel.Visibility = Visibility.Collapsed;
                         LocationOffPanel.Visibility = Visibility.Visible;

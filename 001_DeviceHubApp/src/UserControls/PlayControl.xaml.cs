@@ -25,7 +25,7 @@ namespace DeviceHub.App.UserControls
         bool _isPlaying;
         public Action PlayingStartedAction { get; set; }
         public Action PlayingCompletedAction {get;set;}
-        Common.AccessoryId _accessoryId;
+        global::Common.AccessoryId _accessoryId;
         int _playCount;
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -55,7 +55,7 @@ namespace DeviceHub.App.UserControls
             {
                 if (_isPlaying)
                     return LocalizationManager.GetString("NLDevicehubPlayingtagText");
-                if (_playCount > 0 && _accessoryId == Common.AccessoryId.PartyPuck)
+                if (_playCount > 0 && _accessoryId == global::Common.AccessoryId.PartyPuck)
                 {
                     return LocalizationManager.GetString("NLDevicehubPlayloudtagText");
                 }
@@ -71,7 +71,7 @@ namespace DeviceHub.App.UserControls
             RootControl.DataContext = this;
         }
 
-        public Common.AccessoryId AccessoryId
+        public global::Common.AccessoryId AccessoryId
         {
             get
             {

@@ -16,7 +16,6 @@ using Windows.UI.Xaml.Controls;
 
 using global::Common;
 using global::Common.Models;
-using global::Common.Models.Advertisements;
 using global::Common.TreasureTag;
 using global::Common.Utils;
 using global::Common.WirelessCharger;
@@ -44,13 +43,13 @@ namespace DeviceHub.App.Utils
         // handles every possible way to launch app
         public static void ProcessAppActivationArguments(IActivatedEventArgs e)
         {
-            Tracer.Trace("Activation kind: " + Enum.GetName(typeof(ActivationKind), e.Kind), TRACE_ZONE.INFO);
+            Tracer.Trace("Activation kind: " + Enum.GetName(typeof(ActivationKind), e.Kind), TRACE_ZONE.GENERAL_INFO);
 
             var launchArgs = e as LaunchActivatedEventArgs;
 
             if (launchArgs != null)
             {
-                Tracer.Trace("Activation argumens: " + launchArgs.Arguments + " , TileID: " + launchArgs.TileId, TRACE_ZONE.INFO);
+                Tracer.Trace("Activation argumens: " + launchArgs.Arguments + " , TileID: " + launchArgs.TileId, TRACE_ZONE.GENERAL_INFO);
             }
 
             if (e.Kind == ActivationKind.Protocol)
@@ -505,9 +504,16 @@ namespace DeviceHub.App.Utils
                         // "targetparameter" uses the same '|' format as tile launch arguments.
                         HandleLaunchUsingParameters((argumentsParseResult.Item2["targetparameter"]));
                     }
-                    else if (actionToPerform == "map")
+                    else if (actionToPerform == "map" && argumentsParseResult.Item2.ContainsKey("targetparameter"))
                     {
-                        frame.Navigate(typeof(MapPage), argumentsParseResult.Item2);
+                        // MapPage shows a paired device: the one whose address ends "targetparameter"
+                        // (the '|' format above). An address of no paired device opens no map.
+                        var bluetoothAddress = Extensions.ToUlongFromBtAddress(argumentsParseResult.Item2["targetparameter"].Split('|').Last());
+                        var device = App.PairedDeviceContainer.PairedDevices.FirstOrDefault(i => i.BluetoothAddress == bluetoothAddress);
+                        if (device != null)
+                        {
+                            frame.Navigate(typeof(MapPage), device);
+                        }
                     }
                     else if (actionToPerform == "updatepage")
                     {

@@ -5,11 +5,12 @@ namespace DeviceHub.App.ViewModels
     using System.Linq;
     using System.Threading.Tasks;
     using Windows.UI.StartScreen;
-    using Common;
-    using Common.Gatt;
-    using Common.Models;
-    using Common.Utils;
+    using global::Common;
+    using global::Common.Gatt;
+    using global::Common.Models;
+    using global::Common.Utils;
     using DeviceHub.App.Utils;
+    using DeviceHub.ServiceWrapper;
 
     public partial class DeviceContainer
     {
@@ -89,7 +90,7 @@ namespace DeviceHub.App.ViewModels
                     {
                         Tracer.Trace(
                             "Failed to get BluetoothLEDevice. This possibly indicates an NFC pairing for which there is no LE name available. Exception: " + ex.ToString(),
-                            TRACE_ZONE.Error);
+                            TRACE_ZONE.ERROR);
                     }
 
                     // The connection attempt runs even when getting the BluetoothLEDevice failed,

@@ -10,6 +10,8 @@ namespace Common.Models
             BtAddress = btAddress;
             HResult = hResult;
             Name = name;
+            // Whether this accessory has not been set up on this phone before.
+            FirstTimeUse = Common.Models.FirstTimeUse.IsFirstTime(btAddress);
         }
 
         public ulong BtAddress { get; private set; }
@@ -17,6 +19,8 @@ namespace Common.Models
         public int HResult { get; private set; }
 
         public string Name { get; private set; }
+
+        public bool FirstTimeUse { get; private set; }
     }
 
     /// <summary>

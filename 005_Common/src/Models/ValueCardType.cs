@@ -11,6 +11,16 @@ namespace Common.Models
         Find,
         Ifttt,
         Customize,
-        Unknown = NoValueCard
+        Unknown = NoValueCard,
+
+        // The names the app's value cards use for the cards above.
+        None = NoValueCard,
+        Charge = InviteToCharge,
+        CheckIn = StayInTouch,
+        FindMyStuff = Find,
+        Action = Ifttt,
+        Geofence = Customize,
+        TagFinder = Find,
+        TagReminder = Customize,
     }
 }

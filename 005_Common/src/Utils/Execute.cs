@@ -29,7 +29,7 @@ namespace Common.Utils
 
         private static bool IsRunningOnUiThread(CoreDispatcher dispatcher)
         {
-            return false;
+            return dispatcher.HasThreadAccess;
         }
     }
 }

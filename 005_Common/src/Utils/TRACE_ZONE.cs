@@ -14,6 +14,8 @@ namespace Common.Utils
         ERROR,
         GENERAL_INFO,
         GENERAL_ERROR,
-        ERRORS
+        ERRORS,
+        None,
+        User
     }
 }

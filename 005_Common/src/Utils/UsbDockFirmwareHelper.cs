@@ -318,6 +318,7 @@ namespace Common.Utils
                 {
                     // One component older than its packaged image is enough to request an update.
                     needUpdate = true;
+                    isForceUpdate = await IsFirmwareUpdateMandatory();
                 }
             }
 

@@ -20,7 +20,6 @@ using Common.TreasureTag.QuietZone;
 using Common.Utils;
 using DeviceHub.App.Common;
 using Utils;
-using Utils.Resources;
 
 namespace DeviceHub.App.TreasureTag.Pages 
 {

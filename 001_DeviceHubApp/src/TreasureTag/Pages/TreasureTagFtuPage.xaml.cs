@@ -15,7 +15,6 @@ using DeviceHub.App.Common;
 using Common;
 using Common.Utils;
 using Common.TreasureTag;
-using DeviceHubWP.App.NotificationCenter;
 using Common.Models;
 using System.ComponentModel;
 using Common.Converters;
@@ -34,6 +33,17 @@ namespace DeviceHub.App.TreasureTag.Pages
 
         private Device _device;
         private FtuViewModel _ftuViewModel;
+
+        public TreasureTagFtuPage()
+        {
+            InitializeComponent();
+
+            this.navigationHelper = new NavigationHelper(this);
+            this.navigationHelper.LoadState += this.NavigationHelper_LoadState;
+            this.navigationHelper.SaveState += this.NavigationHelper_SaveState;
+
+            Loaded += TreasureTagFtuPage_Loaded;
+        }
 
         /// <summary>
         /// Sizes are scaled here instead of in XAML so the layout fits the screen height. Only

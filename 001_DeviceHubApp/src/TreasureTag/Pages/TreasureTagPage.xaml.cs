@@ -18,7 +18,9 @@ using DeviceHub.Tasks.Tiles;
 using Windows.Devices.Geolocation;
 using Common.Models;
 using Common.TreasureTag;
+using Common.TreasureTag.QuietZone;
 using Common.Utils;
+using Common.Converters;
 using DeviceHub.App.TreasureTag.UserControls;
 using Windows.UI.Core;
 
@@ -30,6 +32,119 @@ namespace DeviceHub.App.TreasureTag.Pages
         private TreasureTagDevice _treasureTagDevice;
         private IDeviceSettings _settings;
         public TreasureTagPageViewModel ViewModel { get; set; }
+
+        private static readonly PropertyToAppBarStringConverter AppBarStringConverter = new PropertyToAppBarStringConverter();
+
+        public TreasureTagPage()
+        {
+            InitializeComponent();
+
+            _navigationHelper = new NavigationHelper(this);
+            _navigationHelper.LoadState += NavigationHelper_LoadState;
+            _navigationHelper.SaveState += NavigationHelper_SaveState;
+
+            Loaded += TreasureTagPage_Loaded;
+        }
+
+        /// <summary>
+        /// The parameter is a dictionary holding the tag under "device". The page, its controls and
+        /// the view model are set up for that tag; handlers are removed before they are added, so a
+        /// cached page shown again (back from the map or the quiet zones) keeps one of each.
+        /// </summary>
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            _navigationHelper.OnNavigatedTo(e);
+
+            var param = e.Parameter as Dictionary<string, object>;
+            _treasureTagDevice = param["device"] as TreasureTagDevice;
+            if (_treasureTagDevice == null)
+            {
+                Tracer.Trace("Invalid treasure tag device as a parameter.");
+                return;
+            }
+
+            _settings = SettingsFactory.ForDevice(_treasureTagDevice.BluetoothAddress);
+            if (ViewModel == null || ViewModel.TreasureTagDevice != _treasureTagDevice)
+            {
+                ViewModel = new TreasureTagPageViewModel(_treasureTagDevice);
+            }
+            DataContext = ViewModel;
+
+            ConfigureTagSettingsBar.TreasureTagDevice = _treasureTagDevice;
+            UseTagMainBar.Settings = _settings;
+
+            foreach (var playControl in new[] { UseTagPlayControl, FindTagPlayControl })
+            {
+                playControl.AccessoryId = _treasureTagDevice.AccessoryId;
+                playControl.PlayingStartedAction = TagPlayingStarted;
+                playControl.PlayingCompletedAction = TagPlayingCompleted;
+            }
+
+            Map.AccessoryId = _treasureTagDevice.AccessoryId;
+            Map.TagIcon = _settings.TagIcon;
+            Map.IsConnected = _treasureTagDevice.IsConnected;
+            Map.BackgroundBrush = _treasureTagDevice.BubbleBrush;
+            Map.LastSeenInfo = _treasureTagDevice.LastSeenInformation;
+
+            ViewModel.PropertyChanged -= OnAppBarSourcePropertyChanged;
+            ViewModel.PropertyChanged += OnAppBarSourcePropertyChanged;
+            _treasureTagDevice.PropertyChanged -= OnAppBarSourcePropertyChanged;
+            _treasureTagDevice.PropertyChanged += OnAppBarSourcePropertyChanged;
+            _treasureTagDevice.PropertyChanged -= OnTreasureTagDevicePropertyChanged;
+            _treasureTagDevice.PropertyChanged += OnTreasureTagDevicePropertyChanged;
+            Map.MapStatusChanged -= Map_MapStatusChanged;
+            Map.MapStatusChanged += Map_MapStatusChanged;
+            Window.Current.VisibilityChanged -= WindowVisibilityChanged;
+            Window.Current.VisibilityChanged += WindowVisibilityChanged;
+
+            // The quiet zones follow the phone's Wi-Fi state.
+            WifiHelper.Init();
+
+            SetValueCardPlayButton();
+            UpdateAppBar();
+            CheckUserConsent();
+            InitDeviceDelayed();
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            Window.Current.VisibilityChanged -= WindowVisibilityChanged;
+            ConfigureTagSettingsBar.ManageQuietZone -= OnConfigureTagSettingsBarManageQuietZone;
+
+            if (_treasureTagDevice != null)
+            {
+                _treasureTagDevice.PropertyChanged -= OnTreasureTagDevicePropertyChanged;
+                _treasureTagDevice.PropertyChanged -= OnAppBarSourcePropertyChanged;
+                ViewModel.PropertyChanged -= OnAppBarSourcePropertyChanged;
+                Map.MapStatusChanged -= Map_MapStatusChanged;
+
+                // The map is closed before the trip to MapPage already, and on every other way out
+                // here.
+                if (e.SourcePageType != typeof(MapPage))
+                {
+                    Map.Close();
+                }
+            }
+
+            _navigationHelper.OnNavigatedFrom(e);
+        }
+
+        private void OnAppBarSourcePropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            UpdateAppBar();
+        }
+
+        /// <summary>
+        /// The app bar follows the tag: the mute button's text and whether it can be used, whether
+        /// the tag can be disconnected, and the pin button's text.
+        /// </summary>
+        private void UpdateAppBar()
+        {
+            AppBarMuteButton.Label = (string)AppBarStringConverter.Convert(ViewModel.IsMuted, typeof(string), "MuteUnmute", null);
+            AppBarMuteButton.IsEnabled = ViewModel.IsManualMuteUnMuteEnabled;
+            AppBarDisconnectButton.IsEnabled = _treasureTagDevice.IsConnected;
+            AppBarPinButton.Label = (string)AppBarStringConverter.Convert(_treasureTagDevice.IsPinned, typeof(string), "Pin", null);
+        }
 
         private void TreasureTagPage_Loaded(object sender, RoutedEventArgs e)
         {
@@ -79,6 +194,16 @@ namespace DeviceHub.App.TreasureTag.Pages
         }
 
         #region Find Pivot Related
+
+        /// <summary>
+        /// The tag can be played only while it is connected and has a value card.
+        /// </summary>
+        private void SetValueCardPlayButton()
+        {
+            var isEnabled = _treasureTagDevice.IsConnected && _treasureTagDevice.ValueCardType != ValueCardType.NoValueCard;
+            UseTagPlayControl.IsEnabled = isEnabled;
+            FindTagPlayControl.IsEnabled = isEnabled;
+        }
 
         /// <summary>
         /// Called when Find button is clicked in WP8 UseCard user control.

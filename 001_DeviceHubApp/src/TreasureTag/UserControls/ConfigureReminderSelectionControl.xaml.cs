@@ -32,6 +32,14 @@ namespace DeviceHub.App.TreasureTag.UserControls
         }
 
         public ObservableCollection<TagIconData> IconData { get; private set; }
+
+        public ConfigureReminderSelectionControl()
+        {
+            IconData = new ObservableCollection<TagIconData>();
+            InitializeComponent();
+
+            Loaded += ConfigureReminderSelectionControl_Loaded;
+        }
         private static string _devicePropertyName = "TagDevice";
 
         public static readonly DependencyProperty DeviceAddressProperty =

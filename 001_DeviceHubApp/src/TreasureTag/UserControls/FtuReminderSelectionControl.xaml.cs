@@ -12,6 +12,16 @@ namespace DeviceHub.App.TreasureTag.UserControls
     {
         public ObservableCollection<TagIconData> IconData { get; private set; }
 
+        public FtuReminderSelectionControl()
+        {
+            IconData = new ObservableCollection<TagIconData>();
+            InitializeComponent();
+
+            PopulateTagIconGrid();
+            TagIconSelector.ItemsSource = IconData;
+            Loaded += FtuReminderSelectionControl_Loaded;
+        }
+
         public ulong DeviceAddress
         {
             get { return (ulong)GetValue(DeviceAddressProperty); }

@@ -13,7 +13,6 @@ using Common.Utils;
 using Windows.UI.Xaml.Media;
 using Windows.Storage;
 using Windows.UI.Xaml.Input;
-using Common.ViewModels;
 using DeviceHub.App.UserControls.ValueCards;
 
 namespace DeviceHub.App.UserControls.ValueCards

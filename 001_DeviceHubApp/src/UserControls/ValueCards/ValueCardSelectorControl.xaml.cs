@@ -119,7 +119,7 @@ namespace DeviceHub.App.UserControls.ValueCards
                     }
                     catch (Exception exp)
                     {
-                        Tracer.Trace("Failed to add valuecard", Common.Utils.TRACE_ZONE.User);
+                        Tracer.Trace("Failed to add valuecard", global::Common.Utils.TRACE_ZONE.User);
                     }
                 }
             }

@@ -117,6 +117,11 @@ namespace DeviceHub.ServiceWrapper
         /// </summary>
         public string GetDeviceHubConfig()
         {
+            // The service keeps the folders it names.
+            foreach (var folder in new[] { "Devices", "OemTriggers", "Firmware" })
+            {
+                Directory.CreateDirectory(PhoneRoot.Map(AppFolder + folder));
+            }
             return Registry.Get(Key, "Config") ?? string.Join("|",
                 "DhRoot=" + AppFolder,
                 "oemTriggerRoot=" + AppFolder + @"OemTriggers\",

@@ -17,6 +17,7 @@ namespace DeviceHub.Stubs
         private static int _polling;
 
         private readonly string _path;
+        private readonly string _root;
         private readonly Action _changed;
         private string _state;
 
@@ -24,6 +25,7 @@ namespace DeviceHub.Stubs
         public FileWatch(string path, Action changed)
         {
             _path = path;
+            _root = PhoneRoot.Path;
             _changed = changed;
             _state = State(path);
             lock (Watches)
@@ -84,6 +86,12 @@ namespace DeviceHub.Stubs
             }
             foreach (var watch in watches)
             {
+                // A phone whose root is gone (a test's phone, deleted) tells nothing more.
+                if (!Directory.Exists(watch._root))
+                {
+                    watch.Dispose();
+                    continue;
+                }
                 var state = State(watch._path);
                 if (state == null || state == watch._state) continue;
                 watch._state = state;

@@ -38,11 +38,13 @@ namespace Windows.Devices.Bluetooth
         private BluetoothLEDevice(ulong address)
         {
             BluetoothAddress = address;
+            LocalFolder = Folder(address);
         }
 
         internal static string Folder(ulong address) => Path.Combine(PhoneRoot.Path, "gatt", address.ToString("X12"));
 
-        internal string LocalFolder => Folder(BluetoothAddress);
+        /// <summary>The device's folder on the phone it was found on.</summary>
+        internal string LocalFolder { get; }
 
         public ulong BluetoothAddress { get; }
 

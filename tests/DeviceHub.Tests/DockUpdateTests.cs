@@ -69,32 +69,6 @@ namespace DeviceHub.Tests
 
         private static UsbDockDevice ListedDock() => DeviceHubWP.App.PairedDeviceContainer.PairedDevices.OfType<UsbDockDevice>().FirstOrDefault();
 
-        /// <summary>The person: typed commands, and between them what the person does around the phone.</summary>
-        private sealed class Person : TextReader
-        {
-            private readonly Queue<object> _steps;
-
-            public Person(IEnumerable<object> steps)
-            {
-                _steps = new Queue<object>(steps);
-            }
-
-            public override string ReadLine()
-            {
-                while (_steps.Count > 0)
-                {
-                    var step = _steps.Dequeue();
-                    if (step is Action action)
-                    {
-                        action();
-                        continue;
-                    }
-                    return (string)step;
-                }
-                return null;
-            }
-        }
-
         /// <summary>Starts the app with these command-line arguments (first use done) and plays the steps; what it printed.</summary>
         private static List<string> Session(string[] args, params object[] steps) => Session(args, out _, steps);
 

@@ -190,7 +190,7 @@ namespace DeviceHub.Tests
             }
 
             var output = printed.ToString();
-            Assert.DoesNotContain("unhandled exception", errors.ToString());
+            Assert.False(errors.ToString().Contains("unhandled exception"), errors.ToString());
             Assert.Contains("page: DeviceHub.App.Pages.LegacyThirdPartyFtuPage", output);
             Assert.Contains("NameTextBox  TextBox  \"Some Speaker\"", output);
             Assert.Contains("page: DeviceHub.App.Pages.MainPage", output.Substring(output.IndexOf("> tap NextButton", StringComparison.Ordinal)));
@@ -278,30 +278,5 @@ namespace DeviceHub.Tests
             }
         }
 
-        /// <summary>The person: typed commands, and between them what the person does around the phone.</summary>
-        private sealed class Person : TextReader
-        {
-            private readonly Queue<object> _steps;
-
-            public Person(IEnumerable<object> steps)
-            {
-                _steps = new Queue<object>(steps);
-            }
-
-            public override string ReadLine()
-            {
-                while (_steps.Count > 0)
-                {
-                    var step = _steps.Dequeue();
-                    if (step is Action action)
-                    {
-                        action();
-                        continue;
-                    }
-                    return (string)step;
-                }
-                return null;
-            }
-        }
     }
 }

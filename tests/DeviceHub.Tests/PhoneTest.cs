@@ -27,10 +27,22 @@ namespace DeviceHub.Tests
             return local;
         }
 
+        /// <summary>
+        /// The root stays until the test run ends: the app's singletons and the async work an app session leaves
+        /// running keep using the phone root they first met.
+        /// </summary>
         public void Dispose()
         {
+            // The work an app session left queued on the UI thread finishes on this phone, before the next test's.
+            var dispatcher = Windows.ApplicationModel.Core.CoreApplication.MainView.CoreWindow.Dispatcher;
+            for (var pass = 0; pass < 3; pass++)
+            {
+                dispatcher.RunAsync(Windows.UI.Core.CoreDispatcherPriority.Low, () => { }).AsTask().Wait(TimeSpan.FromSeconds(10));
+                System.Threading.Thread.Sleep(100);
+            }
             Environment.SetEnvironmentVariable("DEVICEHUB_PHONE_ROOT", null);
-            try { Directory.Delete(Root, true); } catch (IOException) { }
+            var root = Root;
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(root, true); } catch (IOException) { } };
         }
     }
 }

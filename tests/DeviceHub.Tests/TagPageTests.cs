@@ -60,32 +60,6 @@ namespace DeviceHub.Tests
 
         private static Action Wait(int milliseconds) => () => Thread.Sleep(milliseconds);
 
-        /// <summary>The person: typed commands, and between them what the person does around the phone.</summary>
-        private sealed class Person : TextReader
-        {
-            private readonly Queue<object> _steps;
-
-            public Person(IEnumerable<object> steps)
-            {
-                _steps = new Queue<object>(steps);
-            }
-
-            public override string ReadLine()
-            {
-                while (_steps.Count > 0)
-                {
-                    var step = _steps.Dequeue();
-                    if (step is Action action)
-                    {
-                        action();
-                        continue;
-                    }
-                    return (string)step;
-                }
-                return null;
-            }
-        }
-
         /// <summary>
         /// The app has known the paired tags since an earlier start. In one test process the app's device list outlives
         /// each start, so a tag it has not seen yet would count as just paired, which runs the pairing setup.
@@ -132,7 +106,7 @@ namespace DeviceHub.Tests
                 Console.SetError(shownErrors);
             }
             Assert.Equal(0, exitCode);
-            Assert.DoesNotContain("unhandled exception", errors.ToString());
+            Assert.False(errors.ToString().Contains("unhandled exception"), errors.ToString());
             return printed.ToString().Split('\n').Select(l => l.TrimEnd('\r')).ToList();
         }
 

@@ -28,23 +28,12 @@ namespace DeviceHub.Tests
     /// 004's background tasks, each run as the task host runs it, on device, trigger and GATT files written here.
     /// The OEM sub-tasks are internal: they run through the dispatcher and the table that the registrar makes.
     /// </summary>
-    public class TaskTests : PhoneTest, IDisposable
+    public class TaskTests : PhoneTest
     {
         private const string DhFolder = @"c:\Data\SharedData\OEM\Public\Nokia\DeviceHub\";
         private static readonly Guid KeyPress = new Guid("90008808-0000-1000-8000-0002ee000001");
         private static readonly Guid MotionAlert = new Guid("9000880c-0000-1000-8000-0002ee000001");
         private static readonly Guid AlertLevel = new Guid("00002a06-0000-1000-8000-00805f9b34fb");
-
-        /// <summary>
-        /// The app's singletons (PhoneBattery, the quiet-zone SSID list) keep the settings of the phone root they first
-        /// met and save there; these roots therefore stay until the test run ends.
-        /// </summary>
-        void IDisposable.Dispose()
-        {
-            Environment.SetEnvironmentVariable("DEVICEHUB_PHONE_ROOT", null);
-            var root = Root;
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(root, true); } catch (IOException) { } };
-        }
 
         private void Device(string file, params string[] lines) => Write(DhFolder + @"Devices\" + file, string.Join("\n", lines) + "\n");
 

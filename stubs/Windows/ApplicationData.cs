@@ -70,7 +70,10 @@ namespace Windows.Storage
             {
                 // Settings kept from a phone root that has since been removed (one test's phone) stay in memory only.
                 if (!Directory.Exists(Root)) return;
-                File.WriteAllText(_settingsFile, LocalSettings.ToJson().ToString());
+                // Written through a temporary file, so another process (the task host) never reads half a file.
+                var temp = _settingsFile + "." + Guid.NewGuid().ToString("N") + ".tmp";
+                File.WriteAllText(temp, LocalSettings.ToJson().ToString());
+                File.Move(temp, _settingsFile, true);
             }
         }
 

@@ -59,12 +59,6 @@ namespace DeviceHub.Tests
 
         private static Action Wait(int milliseconds) => () => Thread.Sleep(milliseconds);
 
-        /// <summary>The person waits until the phone shows what the condition asks for (at most five seconds).</summary>
-        private static Action Until(Func<bool> condition) => () =>
-        {
-            for (var waited = 0; waited < 5000 && !condition(); waited += 20) Thread.Sleep(20);
-        };
-
         private static T OnScreen<T>() where T : class => (Window.Current.Content as Frame)?.Content as T;
 
         private static UsbDockDevice ListedDock() => DeviceHubWP.App.PairedDeviceContainer.PairedDevices.OfType<UsbDockDevice>().FirstOrDefault();

@@ -27,6 +27,12 @@ namespace DeviceHub.Tests
             return local;
         }
 
+        /// <summary>The person waits until the phone shows what the condition asks for (at most twenty seconds).</summary>
+        protected static Action Until(Func<bool> condition) => () =>
+        {
+            for (var waited = 0; waited < 20000 && !condition(); waited += 20) System.Threading.Thread.Sleep(20);
+        };
+
         /// <summary>
         /// The root stays until the test run ends: the app's singletons and the async work an app session leaves
         /// running keep using the phone root they first met.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.Models;
@@ -9,6 +10,7 @@ using Common.TreasureTag;
 using Common.TreasureTag.QuietZone;
 using Common.Utils;
 using DeviceHub.App.TreasureTag.Pages;
+using DeviceHub.App.TreasureTag.UserControls;
 using DeviceHub.App.UserControls.ValueCards;
 using DeviceHub.Stubs;
 using Windows.Devices.Bluetooth;
@@ -60,6 +62,29 @@ namespace DeviceHub.Tests
 
         private static Action Wait(int milliseconds) => () => Thread.Sleep(milliseconds);
 
+        /// <summary>What the session under way has printed.</summary>
+        private static StringWriter _printed;
+
+        /// <summary>The person waits until the phone has printed what the check asks for.</summary>
+        private static Action Printed(Func<string, bool> check) => Until(() =>
+        {
+            lock (Console.Out) return check(_printed.ToString());
+        });
+
+        /// <summary>Waits until the text is printed (after the last echo of the command, when one is named).</summary>
+        private static Action Printed(string text, string afterCommand = null) =>
+            Printed(output => output.Substring(afterCommand == null ? 0 : Math.Max(0, output.LastIndexOf("> " + afterCommand, StringComparison.Ordinal))).Contains(text));
+
+        /// <summary>The person waits until the tag's page has set the tag up; its quiet-zone link answers only then.</summary>
+        private static Action TagSetUp() => Until(() =>
+        {
+            var bar = OnScreen<TreasureTagPage>() == null ? null : XamlTree.FindByName(OnScreen<TreasureTagPage>(), "ConfigureTagSettingsBar");
+            return bar != null && typeof(TagSettingsBar).GetField("ManageQuietZone", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bar) != null;
+        });
+
+        /// <summary>The person waits until the tag's page has connected it.</summary>
+        private static Action Connects(ulong address) => Until(() => SettingsFactory.ForDevice(address).ConnectionState == ConnectionState.Connected);
+
         /// <summary>
         /// The app has known the paired tags since an earlier start. In one test process the app's device list outlives
         /// each start, so a tag it has not seen yet would count as just paired, which runs the pairing setup.
@@ -89,7 +114,7 @@ namespace DeviceHub.Tests
             FirstTimeUse.SetFirstTimeApplicationUseCompleted(true);
             FirstTimeUse.SetFtuStarted(address);
             KnownToTheApp();
-            var printed = new StringWriter();
+            var printed = _printed = new StringWriter();
             var errors = new StringWriter();
             var shown = Console.Out;
             var shownErrors = Console.Error;
@@ -141,14 +166,15 @@ namespace DeviceHub.Tests
             const ulong address = 0x001A7D000102;
             Tag(address);
 
-            var printed = Session(address, "tap UserControl.ConnectButton", Wait(300), "tap AppBarPinButton", "tap AppBarMuteButton", Wait(300), "screen");
+            var printed = Session(address, "tap UserControl.ConnectButton", Connects(address), "tap AppBarPinButton", "tap AppBarMuteButton",
+                Printed("_Muted_"), "screen");
 
             Assert.True(SettingsFactory.ForDevice(address).IsMutedManually);
             Assert.Contains(Write(address, "00"), printed);
             Assert.Contains(printed, l => l.StartsWith("tile: " + address + " updated: ") && l.Contains("_Muted_"));
             Assert.Contains("\"NLDevicehubAlertofftagText\"", Shown(printed, "AppBarMuteButton"));
 
-            printed = Session(address, "tap AppBarMuteButton", Wait(300));
+            printed = Session(address, "tap AppBarMuteButton", Printed(Write(address, "02")));
             Assert.False(SettingsFactory.ForDevice(address).IsMutedManually);
             Assert.Contains(Write(address, "02"), printed);
         }
@@ -162,7 +188,7 @@ namespace DeviceHub.Tests
 
             var printed = Session(address, "tap AppBarDisconnectButton", Wait(2000),
                 (Action)(() => afterDisconnect = SettingsFactory.ForDevice(address).ConnectionState),
-                "pick Pivot 1", "tap FindBubble.ConnectButton", Wait(300));
+                "pick Pivot 1", "tap FindBubble.ConnectButton", Connects(address));
 
             Assert.Equal(ConnectionState.ManuallyDisconnected, afterDisconnect);
             Assert.Equal(ConnectionState.Connected, SettingsFactory.ForDevice(address).ConnectionState);
@@ -183,6 +209,13 @@ namespace DeviceHub.Tests
             Assert.Contains("Ic_UseFindConfigure_TreasureTag_Keys.png", Shown(printed, "UseTagMainBar.TagIconImage"));
         }
 
+        /// <summary>The person waits until the quiet zones saved number count, and the list they show is redrawn.</summary>
+        private static Action Saved(int count) => () =>
+        {
+            Until(() => WifiQuietZoneListsSettings.Instance.GetSavedSsidList().Count == count)();
+            Thread.Sleep(300);
+        };
+
         [Fact]
         public void QuietZonesListTheWifiProfilesSaveAndRemoveChoicesAndLaunchTheWifiSettings()
         {
@@ -193,9 +226,9 @@ namespace DeviceHub.Tests
             WifiQuietZoneListsSettings.Instance.SetSavedSsidList(new List<string>());
 
             var printed = Session(address,
-                Wait(700), "toggle ConfigureTagSettingsBar.QuietZoneToggle", "tap ConfigureTagSettingsBar.ManageQuietZoneText", "tap AddWifiZoneText",
-                "screen", "toggle WiFiListControl 1", "toggle WiFiListControl 2", "tap OkButton", Wait(300), "screen",
-                "tap AddWifiZoneText", "toggle WiFiListControl 2", "tap OkButton", Wait(300), "screen", "tap WifiSettingsLink");
+                TagSetUp(), "toggle ConfigureTagSettingsBar.QuietZoneToggle", "tap ConfigureTagSettingsBar.ManageQuietZoneText", "tap AddWifiZoneText",
+                "screen", "toggle WiFiListControl 1", "toggle WiFiListControl 2", "tap OkButton", Saved(2), "screen",
+                "tap AddWifiZoneText", "toggle WiFiListControl 2", "tap OkButton", Saved(1), "screen", "tap WifiSettingsLink");
 
             Assert.True(SettingsFactory.ForDevice(address).IsQuietZoneEnabled);
             Assert.Contains("items=[Office [ ] | Home [ ] | Cafe [ ]]", Shown(printed, "WiFiListControl", 0));
@@ -229,7 +262,8 @@ namespace DeviceHub.Tests
             Tag(address, "BDS_PAIRED", "location|lat=60.1699###long=24.9384###time=14/12/2015 10:00:00\ndisconnecttime|14/12/2015 10:05:00\n");
             Write("maps/addresses.txt", "60.1699 24.9384|Mannerheimintie 1|Helsinki\n");
 
-            var printed = Session(address, "pick Pivot 1", Wait(1000), "screen", "tap Map", Wait(300), "screen", "tap MyLocationButton", "tap DirectionsButton");
+            var printed = Session(address, "pick Pivot 1",
+                Until(() => AddressResolver.AddressCache.Values.Contains("Mannerheimintie 1, Helsinki")), Wait(100), "screen", "tap Map", Wait(300), "screen", "tap MyLocationButton", "tap DirectionsButton");
 
             Assert.Contains("\"Mannerheimintie 1, Helsinki, ", Shown(printed, "Map.UserControl.NearTextBlock", 0));
             Assert.Contains("\"Nokia Treasure Tag\"", Shown(printed, "Map.UserControl.AccessoryNameText", 1));
@@ -306,23 +340,25 @@ namespace DeviceHub.Tests
             WifiQuietZoneListsSettings.Instance.SetSavedSsidList(new List<string>());
 
             // Connected, not muted: high alert. Muted by hand: none. Unmuted: high again.
-            var printed = Session(address, "tap UserControl.ConnectButton", Wait(300), "tap AppBarMuteButton", Wait(300), "tap AppBarMuteButton", Wait(300));
+            var printed = Session(address, "tap UserControl.ConnectButton", Connects(address), "tap AppBarMuteButton", Printed(Write(address, "00")),
+                "tap AppBarMuteButton", Printed(Write(address, "02")));
             Assert.Equal(new[] { Write(address, "00"), Write(address, "02") }, printed.Where(l => l.Contains(AlertLevel)));
 
             // Home made a quiet zone while the phone is on it, and the tag's quiet zone on: none.
-            printed = Session(address, Wait(700), "toggle ConfigureTagSettingsBar.QuietZoneToggle", "tap ConfigureTagSettingsBar.ManageQuietZoneText",
-                "tap AddWifiZoneText", "toggle WiFiListControl 0", "tap OkButton", Wait(800));
+            printed = Session(address, TagSetUp(), "toggle ConfigureTagSettingsBar.QuietZoneToggle", "tap ConfigureTagSettingsBar.ManageQuietZoneText",
+                "tap AddWifiZoneText", "toggle WiFiListControl 0", "tap OkButton", Printed(Write(address, "00"), "tap OkButton"));
             Assert.Equal(Write(address, "00"), printed.Last(l => l.Contains(AlertLevel)));
             Assert.Equal(Common.TreasureTag.AlertLevel.None, SettingsFactory.ForDevice(address).AlertLevel);
 
             // The phone moves to another network: on leaving the quiet zones the tag alerts again.
             Connected("Cafe");
-            printed = Session(address, Wait(700), "tap ConfigureTagSettingsBar.ManageQuietZoneText", "tap AddWifiZoneText", "tap CancelButton", Wait(800));
+            printed = Session(address, TagSetUp(), "tap ConfigureTagSettingsBar.ManageQuietZoneText", "tap AddWifiZoneText", "tap CancelButton",
+                Printed(Write(address, "02"), "tap CancelButton"));
             Assert.Equal(Write(address, "02"), printed.Last(l => l.Contains(AlertLevel)));
 
             // Back on Home with the tag's quiet zone switched off: the tag alerts on Home too.
             Connected("Home");
-            printed = Session(address, "toggle ConfigureTagSettingsBar.QuietZoneToggle", Wait(800));
+            printed = Session(address, "toggle ConfigureTagSettingsBar.QuietZoneToggle", Printed(Write(address, "02"), "toggle"));
             Assert.False(SettingsFactory.ForDevice(address).IsQuietZoneEnabled);
             Assert.Equal(Write(address, "02"), printed.Last(l => l.Contains(AlertLevel)));
             Assert.Equal(Common.TreasureTag.AlertLevel.High, SettingsFactory.ForDevice(address).AlertLevel);

@@ -69,7 +69,7 @@ namespace DeviceHub.Tests
         private static List<string> Session(string[] args, out string errors, params object[] steps)
         {
             FirstTimeUse.SetFirstTimeApplicationUseCompleted(true);
-            var printed = new StringWriter();
+            var printed = SessionOutput = new StringWriter();
             var error = new StringWriter();
             var shown = Console.Out;
             var shownErrors = Console.Error;
@@ -217,6 +217,7 @@ namespace DeviceHub.Tests
             var printed = Session(new[] { "updateaction|dock|SN23" },
                 Until(ButtonReady),
                 "tap Button",
+                Printed("display: kept on"),
                 "hide",
                 // The service finishes the update before the next phone is played.
                 Wait(1600));
@@ -235,10 +236,10 @@ namespace DeviceHub.Tests
             var opened = new List<string>();
             Action seen() => () => opened.Add(OnScreen<FirmwareUpdatePage>()?.Device?.UsbSerialNumber);
 
-            Session(new[] { "dh-firmware-update:?address=SN24" }, Wait(300), seen());
+            Session(new[] { "dh-firmware-update:?address=SN24" }, Until(ButtonReady), seen());
             Session(new[] { "updateaction|dock|SN24" }, Until(ButtonReady), seen());
             var toast = Session(new[] { "{type=toast,target=updatepage,targetparameter=||Dock}" }, Until(ButtonReady), seen(), "screen");
-            var finished = Session(new[] { "updateactionfinished|dock|SN24" }, Wait(500), "screen");
+            var finished = Session(new[] { "updateactionfinished|dock|SN24" }, Until(() => OnScreen<FirmwareUpdatePage>() != null), Wait(300), "screen");
 
             Assert.Equal(new[] { "SN24", "SN24", "SN24" }, opened);
             Assert.Contains("\"NLNokiaDeviceHubUpdateButtonText\"  enabled  visible", Shown(toast, "Button"));

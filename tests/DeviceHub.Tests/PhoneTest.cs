@@ -33,6 +33,19 @@ namespace DeviceHub.Tests
             for (var waited = 0; waited < 20000 && !condition(); waited += 20) System.Threading.Thread.Sleep(20);
         };
 
+        /// <summary>What the session under way has printed.</summary>
+        protected static StringWriter SessionOutput;
+
+        /// <summary>The person waits until the phone has printed what the check asks for.</summary>
+        protected static Action Printed(Func<string, bool> check) => Until(() =>
+        {
+            lock (Console.Out) return check(SessionOutput.ToString());
+        });
+
+        /// <summary>Waits until the text is printed (after the last echo of the command, when one is named).</summary>
+        protected static Action Printed(string text, string afterCommand = null) =>
+            Printed(output => output.Substring(afterCommand == null ? 0 : Math.Max(0, output.LastIndexOf("> " + afterCommand, StringComparison.Ordinal))).Contains(text));
+
         /// <summary>
         /// The root stays until the test run ends: the app's singletons and the async work an app session leaves
         /// running keep using the phone root they first met.

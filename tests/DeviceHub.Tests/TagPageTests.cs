@@ -62,19 +62,6 @@ namespace DeviceHub.Tests
 
         private static Action Wait(int milliseconds) => () => Thread.Sleep(milliseconds);
 
-        /// <summary>What the session under way has printed.</summary>
-        private static StringWriter _printed;
-
-        /// <summary>The person waits until the phone has printed what the check asks for.</summary>
-        private static Action Printed(Func<string, bool> check) => Until(() =>
-        {
-            lock (Console.Out) return check(_printed.ToString());
-        });
-
-        /// <summary>Waits until the text is printed (after the last echo of the command, when one is named).</summary>
-        private static Action Printed(string text, string afterCommand = null) =>
-            Printed(output => output.Substring(afterCommand == null ? 0 : Math.Max(0, output.LastIndexOf("> " + afterCommand, StringComparison.Ordinal))).Contains(text));
-
         /// <summary>The person waits until the tag's page has set the tag up; its quiet-zone link answers only then.</summary>
         private static Action TagSetUp() => Until(() =>
         {
@@ -114,7 +101,7 @@ namespace DeviceHub.Tests
             FirstTimeUse.SetFirstTimeApplicationUseCompleted(true);
             FirstTimeUse.SetFtuStarted(address);
             KnownToTheApp();
-            var printed = _printed = new StringWriter();
+            var printed = SessionOutput = new StringWriter();
             var errors = new StringWriter();
             var shown = Console.Out;
             var shownErrors = Console.Error;

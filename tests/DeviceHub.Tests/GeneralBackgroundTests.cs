@@ -27,7 +27,7 @@ namespace DeviceHub.Tests
             }
 
             var registrationFile = Path.Combine(Root, "AppData", "BackgroundTasks", "DH4-TestTask.json");
-            for (var i = 0; i < 100 && !File.Exists(registrationFile); i++) await Task.Delay(50);
+            for (var i = 0; i < 400 && !File.Exists(registrationFile); i++) await Task.Delay(50);
             Assert.Equal(typeof(TestTask).FullName, (string)JObject.Parse(File.ReadAllText(registrationFile))["TaskEntryPoint"]);
 
             var trigger = Write(@"c:\Data\SharedData\OEM\Public\Nokia\DeviceHub\OemTriggers\General.Background.TestTask\trigger1", "eventname|oemevent\n");

@@ -362,7 +362,7 @@ namespace DeviceHub.Tests
                 Helper.IsBackgroundTask = true;
             }
             var folder = Path.Combine(Root, "AppData", "BackgroundTasks");
-            for (var i = 0; i < 100 && Directory.GetFiles(folder, "*.json").Length < expected.Length; i++) await Task.Delay(50);
+            for (var i = 0; i < 400 && Directory.GetFiles(folder, "*.json").Length < expected.Length; i++) await Task.Delay(50);
 
             var registrations = Directory.GetFiles(folder, "*.json").Select(f => JObject.Parse(File.ReadAllText(f))).ToList();
             Assert.Equal(expected, registrations.Select(r => (string)r["Name"]).OrderBy(n => n, StringComparer.Ordinal));

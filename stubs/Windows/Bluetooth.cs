@@ -160,7 +160,6 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
     public static class GattServiceUuids
     {
         public static Guid Battery => new Guid("0000180f-0000-1000-8000-00805f9b34fb");
-        public static Guid HumanInterfaceDevice => new Guid("00001812-0000-1000-8000-00805f9b34fb");
     }
 
     public static class GattCharacteristicUuids
@@ -210,12 +209,9 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
         internal GattValueChangedEventArgs(IBuffer value)
         {
             CharacteristicValue = value;
-            Timestamp = DateTimeOffset.Now;
         }
 
         public IBuffer CharacteristicValue { get; }
-
-        public DateTimeOffset Timestamp { get; }
     }
 
     public sealed class GattCharacteristic

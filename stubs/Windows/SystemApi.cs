@@ -1,5 +1,5 @@
 // Stand-in for the platform's Windows.System (Launcher, VirtualKey), Windows.System.Threading (ThreadPoolTimer),
-// Windows.System.Profile (AnalyticsInfo), Windows.ApplicationModel (Package: the app's own package) and
+// Windows.System.Profile (only the namespace), Windows.ApplicationModel (Package: the app's own package) and
 // Windows.Phone.Management.Deployment (InstallationManager: the phone's installed apps). A launched URI prints
 // one line ("launch: <uri>"); the installed apps are the lines "productId|name" of root/service/apps.txt under
 // the phone root, the same list the RPCInterface stand-in answers from; the app's package is the running
@@ -65,19 +65,9 @@ namespace Windows.System.Threading
 
 namespace Windows.System.Profile
 {
+    /// <summary>Three converters of 005 import this namespace and call nothing in it.</summary>
     public static class AnalyticsInfo
     {
-        public static AnalyticsVersionInfo VersionInfo { get; } = new AnalyticsVersionInfo();
-    }
-
-    public sealed class AnalyticsVersionInfo
-    {
-        internal AnalyticsVersionInfo()
-        {
-        }
-
-        /// <summary>The phone's device family.</summary>
-        public string DeviceFamily => "Windows.Mobile";
     }
 }
 

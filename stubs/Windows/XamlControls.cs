@@ -2,7 +2,7 @@
 // navigation event arguments (Windows.UI.Xaml.Input, Windows.UI.Xaml.Navigation). Controls keep their values and
 // raise their events when their cause happens: a Selector's SelectionChanged when its selection changes, a
 // TextBox's TextChanged when its text does, a Frame's pages their navigation calls. The typed commands of the
-// phone stand-in (XamlPhone.cs) are the finger: they set these values and raise Click, Tapped, ItemClick.
+// phone stand-in (XamlPhone.cs) are the finger: they set these values and raise Click and Tapped.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -254,11 +254,9 @@ namespace Windows.UI.Xaml.Controls.Primitives
             var items = ViewItems;
             if (index < -1 || index >= items.Count) throw new ArgumentException("No item at index " + index);
             if (index == _selectedIndex) return;
-            var removed = SelectedItem;
             _selectedIndex = index;
             var added = SelectedItem;
             SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(
-                removed == null ? new List<object>() : new List<object> { removed },
                 added == null ? new List<object>() : new List<object> { added }) { OriginalSource = this });
         }
 
@@ -310,26 +308,12 @@ namespace Windows.UI.Xaml.Controls
 
     public sealed class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList<object> removedItems, IList<object> addedItems)
+        public SelectionChangedEventArgs(IList<object> addedItems)
         {
-            RemovedItems = removedItems;
             AddedItems = addedItems;
         }
 
         public IList<object> AddedItems { get; }
-
-        public IList<object> RemovedItems { get; }
-    }
-
-    public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
-
-    public sealed class ItemClickEventArgs : RoutedEventArgs
-    {
-        public ItemClickEventArgs()
-        {
-        }
-
-        public object ClickedItem { get; internal set; }
     }
 
     public delegate void TextChangedEventHandler(object sender, TextChangedEventArgs e);
@@ -801,10 +785,6 @@ namespace Windows.UI.Xaml.Controls
         public ListViewSelectionMode SelectionMode { get; set; } = ListViewSelectionMode.Single;
 
         public bool IsItemClickEnabled { get; set; }
-
-        public event ItemClickEventHandler ItemClick;
-
-        internal void RaiseItemClick(object item) => ItemClick?.Invoke(this, new ItemClickEventArgs { ClickedItem = item, OriginalSource = this });
     }
 
     public class ListView : ListViewBase

@@ -10,7 +10,7 @@
 //   type NAME TEXT      text into a TextBox (TextChanged, then KeyUp for the last key)
 //   toggle NAME         a ToggleSwitch (Toggled)
 //   toggle NAME INDEX   the check box of an item of a list (its template's CheckBox, two-way bound to the item)
-//   pick NAME INDEX     an item of a list, grid, combo box or pivot (SelectionChanged; ItemClick where enabled)
+//   pick NAME INDEX     an item of a list, grid, combo box or pivot (SelectionChanged)
 //   answer N            the N-th command of the open message dialog, content dialog or menu
 //   back                the hardware back button (closes an open dialog with its cancel command)
 //   hide / show         the window goes out of sight and back (VisibilityChanged)
@@ -536,7 +536,6 @@ namespace DeviceHub.Stubs
             if (selector is ListViewBase list)
             {
                 if (list.SelectionMode != ListViewSelectionMode.None) list.Select(index);
-                if (list.IsItemClickEnabled) list.RaiseItemClick(items[index]);
                 return;
             }
             selector.Select(index);

@@ -579,7 +579,7 @@ namespace Windows.UI.Xaml
         }
     }
 
-    /// <summary>A timer whose Tick runs on the UI thread.</summary>
+    /// <summary>A timer whose Tick runs on the UI thread while the app session that started it runs.</summary>
     public class DispatcherTimer
     {
         private Timer _timer;
@@ -594,7 +594,8 @@ namespace Windows.UI.Xaml
         {
             Stop();
             var dispatcher = CoreApplication.MainView.CoreWindow.Dispatcher;
-            _timer = new Timer(_ => dispatcher.Post(() => { if (_timer != null) Tick?.Invoke(this, null); }), null, Interval, Interval);
+            var session = global::DeviceHub.Stubs.Phone.Session;
+            _timer = new Timer(_ => dispatcher.Post(() => { if (_timer != null && global::DeviceHub.Stubs.Phone.Session == session) Tick?.Invoke(this, null); }), null, Interval, Interval);
         }
 
         public void Stop()

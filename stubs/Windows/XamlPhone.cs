@@ -46,6 +46,12 @@ namespace DeviceHub.Stubs
         private static readonly TimeSpan SuspendDeadline = TimeSpan.FromSeconds(10);
 
         private static volatile bool _exitRequested;
+
+        /// <summary>The app session under way (counted from one), or 0 once it has ended: a suspended or ended app
+        /// runs no timers.</summary>
+        internal static volatile int Session;
+
+        private static int _sessions;
         private static int _reporting;
 
         static Phone()
@@ -65,6 +71,7 @@ namespace DeviceHub.Stubs
             if (createApp == null) throw new ArgumentNullException(nameof(createApp));
             var dispatcher = CoreApplication.MainView.CoreWindow.Dispatcher;
             _exitRequested = false;
+            Session = ++_sessions;
             Window.Reset();
             HardwareButtons.Reset();
             // The phone's image carries the OEM's shared public folder, which the app opens on start.
@@ -105,6 +112,7 @@ namespace DeviceHub.Stubs
 
             dispatcher.WaitIdle(Settle);
             if (!_exitRequested) Suspend(dispatcher, app);
+            Session = 0;
             return 0;
         }
 

@@ -57,10 +57,6 @@ namespace DeviceHub.Tests
             File.Move(temporary, Path.Combine(PhoneRoot.Folder("service", "events"), name));
         };
 
-        private static Action Wait(int milliseconds) => () => Thread.Sleep(milliseconds);
-
-        private static T OnScreen<T>() where T : class => (Window.Current.Content as Frame)?.Content as T;
-
         private static UsbDockDevice ListedDock() => DeviceHubWP.App.PairedDeviceContainer.PairedDevices.OfType<UsbDockDevice>().FirstOrDefault();
 
         /// <summary>Starts the app with these command-line arguments (first use done) and plays the steps; what it printed.</summary>

@@ -27,6 +27,12 @@ namespace DeviceHub.Tests
             return local;
         }
 
+        /// <summary>The person waits a while.</summary>
+        protected static Action Wait(int milliseconds) => () => System.Threading.Thread.Sleep(milliseconds);
+
+        /// <summary>The page on the phone's screen, when it is a T.</summary>
+        protected static T OnScreen<T>() where T : class => (Windows.UI.Xaml.Window.Current.Content as Windows.UI.Xaml.Controls.Frame)?.Content as T;
+
         /// <summary>The person waits until the phone shows what the condition asks for (at most twenty seconds).</summary>
         protected static Action Until(Func<bool> condition) => () =>
         {

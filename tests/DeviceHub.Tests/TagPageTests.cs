@@ -60,8 +60,6 @@ namespace DeviceHub.Tests
             new QuietZoneSettings().ConnectedWifiSsid = ssid;
         }
 
-        private static Action Wait(int milliseconds) => () => Thread.Sleep(milliseconds);
-
         /// <summary>The person waits until the tag's page has set the tag up; its quiet-zone link answers only then.</summary>
         private static Action TagSetUp() => Until(() =>
         {
@@ -129,8 +127,6 @@ namespace DeviceHub.Tests
             var start = screens[screen];
             return printed.Skip(start + 1).TakeWhile(l => l.StartsWith("  ")).FirstOrDefault(l => l.StartsWith("  " + name + "  "));
         }
-
-        private static T OnScreen<T>() where T : class => (Window.Current.Content as Frame)?.Content as T;
 
         [Fact]
         public void RingingTheTagWritesTheImmediateAlertAndTheStopWritesItBack()

@@ -246,7 +246,7 @@ namespace DeviceHub.Tests
             Write("maps/addresses.txt", "60.1699 24.9384|Mannerheimintie 1|Helsinki\n");
 
             var printed = Session(address, "pick Pivot 1",
-                Until(() => AddressResolver.AddressCache.Values.Contains("Mannerheimintie 1, Helsinki")), Wait(100), "screen", "tap Map", Wait(300), "screen", "tap MyLocationButton", "tap DirectionsButton");
+                Until(() => OnScreen<TreasureTagPage>()?.ViewModel.TreasureTagDevice.LastSeenInformation.LastSeenInfoText?.Contains("Mannerheimintie 1") == true), "screen", "tap Map", Wait(300), "screen", "tap MyLocationButton", "tap DirectionsButton");
 
             Assert.Contains("\"Mannerheimintie 1, Helsinki, ", Shown(printed, "Map.UserControl.NearTextBlock", 0));
             Assert.Contains("\"Nokia Treasure Tag\"", Shown(printed, "Map.UserControl.AccessoryNameText", 1));

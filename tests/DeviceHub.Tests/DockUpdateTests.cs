@@ -160,7 +160,7 @@ namespace DeviceHub.Tests
                 Until(() => OnScreen<FirmwareUpdatePage>()?.UpdateProgress > 0),
                 (Action)(() => progress.Add(OnScreen<FirmwareUpdatePage>().UpdateProgress)),
                 Until(() => UsbDockFirmwareUpdate.FirmwareUpdateState == FirmwareUpdateState.WaitingForDisconnect),
-                Wait(100),
+                Until(() => OnScreen<FirmwareUpdatePage>()?.StatusRow1 == OnScreen<FirmwareUpdatePage>()?.AlmostDoneText),
                 "screen",
                 // The person power cycles the dock: it goes away and comes back with the new firmware.
                 (Action)(() => Dock("SN21", "2.1.0", connected: false)),
@@ -235,7 +235,7 @@ namespace DeviceHub.Tests
             Session(new[] { "dh-firmware-update:?address=SN24" }, Until(ButtonReady), seen());
             Session(new[] { "updateaction|dock|SN24" }, Until(ButtonReady), seen());
             var toast = Session(new[] { "{type=toast,target=updatepage,targetparameter=||Dock}" }, Until(ButtonReady), seen(), "screen");
-            var finished = Session(new[] { "updateactionfinished|dock|SN24" }, Until(() => OnScreen<FirmwareUpdatePage>() != null), Wait(300), "screen");
+            var finished = Session(new[] { "updateactionfinished|dock|SN24" }, Until(() => OnScreen<FirmwareUpdatePage>()?.StatusRow1 == OnScreen<FirmwareUpdatePage>()?.AlmostDoneText), "screen");
 
             Assert.Equal(new[] { "SN24", "SN24", "SN24" }, opened);
             Assert.Contains("\"NLNokiaDeviceHubUpdateButtonText\"  enabled  visible", Shown(toast, "Button"));
@@ -299,7 +299,7 @@ namespace DeviceHub.Tests
                 "screen",
                 "back",
                 "tap MunchkinUpdateWorkingOnItButton",
-                Wait(300),
+                Until(() => OnScreen<FirmwareUpdatePage>()?.UpdateStatus == "NLNokiaDeviceHubUpdateWorkingOnItStatusText"),
                 "screen");
 
             Assert.Contains("toast: NLNokiaDeviceHubRestartToastText", printed);

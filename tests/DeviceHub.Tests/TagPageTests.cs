@@ -169,7 +169,8 @@ namespace DeviceHub.Tests
             Tag(address);
             var afterDisconnect = ConnectionState.Idle;
 
-            var printed = Session(address, "tap AppBarDisconnectButton", Wait(2000),
+            var printed = Session(address, "tap AppBarDisconnectButton",
+                Printed("bt: disconnect " + address.ToString("X12")),
                 (Action)(() => afterDisconnect = SettingsFactory.ForDevice(address).ConnectionState),
                 "pick Pivot 1", "tap FindBubble.ConnectButton", Connects(address));
 
@@ -262,8 +263,10 @@ namespace DeviceHub.Tests
             // The service reports the tag connected: the tag's own setup runs and asks the tag for its image header,
             // which the tag answers (version 3, image A) on the identify characteristic.
             var printed = Session(address,
-                (Action)(() => OnScreen<TreasureTagPage>().ViewModel.TreasureTagDevice.OnConnectOccured()), Wait(5000),
-                (Action)(() => Characteristic(address, Identify, "0600AB00")), Wait(500),
+                (Action)(() => OnScreen<TreasureTagPage>().ViewModel.TreasureTagDevice.OnConnectOccured()),
+                Printed("gatt: write " + address.ToString("X12") + " " + Identify + " 01"),
+                (Action)(() => Characteristic(address, Identify, "0600AB00")),
+                Until(() => OnScreen<TreasureTagPage>().ViewModel.TreasureTagDevice.IsFirmwareUpdateAvailabilityChecked),
                 "tap AppBarFwUpdateButton", "screen");
 
             Assert.Contains("gatt: write " + address.ToString("X12") + " " + Identify + " 01", printed);

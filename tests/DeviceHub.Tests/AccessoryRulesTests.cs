@@ -103,6 +103,7 @@ namespace DeviceHub.Tests
                 app.Type("tap AppBarSaveButton");
                 app.Type("tap PairedDevicesList[0]");
                 app.Type("tap AppBarPinButton");
+                app.WaitFor("tile: 113780617491 pinned");
                 Assert.True(File.Exists(Path.Combine(Root, "tiles", Headset + ".json")));
 
                 var removed = app.Type("tap RemovAppBarButton");

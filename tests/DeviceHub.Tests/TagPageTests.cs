@@ -149,8 +149,8 @@ namespace DeviceHub.Tests
             const ulong address = 0x001A7D000102;
             Tag(address);
 
-            var printed = Session(address, "tap UserControl.ConnectButton", Connects(address), "tap AppBarPinButton", "tap AppBarMuteButton",
-                Printed("_Muted_"), "screen");
+            var printed = Session(address, "tap UserControl.ConnectButton", Connects(address), "tap AppBarPinButton",
+                Printed("tile: " + address + " pinned"), "tap AppBarMuteButton", Printed("_Muted_"), "screen");
 
             Assert.True(SettingsFactory.ForDevice(address).IsMutedManually);
             Assert.Contains(Write(address, "00"), printed);
@@ -186,7 +186,7 @@ namespace DeviceHub.Tests
             const ulong address = 0x001A7D000104;
             Tag(address);
 
-            var printed = Session(address, "tap AppBarPinButton", "pick ConfigureTagSettingsBar.ReminderSelection.TagIconSelector 3", "pick Pivot 2", "screen");
+            var printed = Session(address, "tap AppBarPinButton", Printed("tile: " + address + " pinned"), "pick ConfigureTagSettingsBar.ReminderSelection.TagIconSelector 3", "pick Pivot 2", "screen");
 
             Assert.Equal(TagIconType.Keys, SettingsFactory.ForDevice(address).TagIcon);
             Assert.Contains(printed, l => l.StartsWith("tile: " + address + " updated: ") && l.Contains("_Keys.png"));
@@ -197,7 +197,7 @@ namespace DeviceHub.Tests
         private static Action Saved(int count) => () =>
         {
             Until(() => WifiQuietZoneListsSettings.Instance.GetSavedSsidList().Count == count)();
-            Thread.Sleep(300);
+            Until(() => OnScreen<QuietZonePage>()?.WifiData.Count == count)();
         };
 
         [Fact]

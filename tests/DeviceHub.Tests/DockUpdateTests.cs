@@ -232,7 +232,8 @@ namespace DeviceHub.Tests
             var opened = new List<string>();
             Action seen() => () => opened.Add(OnScreen<FirmwareUpdatePage>()?.Device?.UsbSerialNumber);
 
-            Session(new[] { "dh-firmware-update:?address=SN24" }, Until(ButtonReady), seen());
+            // The install notification's "updaterequired" opens the page and leaves its state as it is (the button is not enabled).
+            Session(new[] { "dh-firmware-update:?address=SN24" }, Until(() => OnScreen<FirmwareUpdatePage>()?.Device != null), seen());
             Session(new[] { "updateaction|dock|SN24" }, Until(ButtonReady), seen());
             var toast = Session(new[] { "{type=toast,target=updatepage,targetparameter=||Dock}" }, Until(ButtonReady), seen(), "screen");
             var finished = Session(new[] { "updateactionfinished|dock|SN24" }, Until(() => OnScreen<FirmwareUpdatePage>()?.StatusRow1 == OnScreen<FirmwareUpdatePage>()?.AlmostDoneText), "screen");

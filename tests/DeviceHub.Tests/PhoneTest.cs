@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,6 +15,9 @@ namespace DeviceHub.Tests
             Root = Path.Combine(Path.GetTempPath(), "devicehub-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("DEVICEHUB_PHONE_ROOT", Root);
+            // The app keeps the phone's position, or its refusal, for 15 seconds: this phone is asked afresh, not
+            // answered with what an earlier test's phone said in this one test process.
+            typeof(Common.Utils.Helper).GetField("locationLastUpdate", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.MinValue);
         }
 
         protected string Root { get; }

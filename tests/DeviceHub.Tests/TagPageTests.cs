@@ -245,8 +245,9 @@ namespace DeviceHub.Tests
             Tag(address, "BDS_PAIRED", "location|lat=60.1699###long=24.9384###time=14/12/2015 10:00:00\ndisconnecttime|14/12/2015 10:05:00\n");
             Write("maps/addresses.txt", "60.1699 24.9384|Mannerheimintie 1|Helsinki\n");
 
-            var printed = Session(address, "pick Pivot 1",
-                Until(() => OnScreen<TreasureTagPage>()?.ViewModel.TreasureTagDevice.LastSeenInformation.LastSeenInfoText?.Contains("Mannerheimintie 1") == true), "screen", "tap Map", Wait(300), "screen", "tap MyLocationButton", "tap DirectionsButton");
+            // The address is looked up once the map has found the phone's location service on (and told the service so).
+            var printed = Session(address, Printed("rpc: SetLocation(True)"), "pick Pivot 1",
+                Until(() => OnScreen<TreasureTagPage>()?.ViewModel.TreasureTagDevice.LastSeenInformation.AddressVisibility == Visibility.Visible), "screen", "tap Map", "screen", "tap MyLocationButton", "tap DirectionsButton");
 
             Assert.Contains("\"Mannerheimintie 1, Helsinki, ", Shown(printed, "Map.UserControl.NearTextBlock", 0));
             Assert.Contains("\"Nokia Treasure Tag\"", Shown(printed, "Map.UserControl.AccessoryNameText", 1));

@@ -123,6 +123,9 @@ namespace DeviceHub.Tests
 
         private static bool ButtonReady() => OnScreen<FirmwareUpdatePage>()?.ButtonEnabled == true;
 
+        /// <summary>The update page asks the person to power cycle the dock.</summary>
+        private static bool AlmostDone() => OnScreen<FirmwareUpdatePage>() is FirmwareUpdatePage page && page.Device != null && page.StatusRow1 == page.AlmostDoneText;
+
         // ----------------------------------------------------------------- the jobs
 
         [Fact]
@@ -160,7 +163,7 @@ namespace DeviceHub.Tests
                 Until(() => OnScreen<FirmwareUpdatePage>()?.UpdateProgress > 0),
                 (Action)(() => progress.Add(OnScreen<FirmwareUpdatePage>().UpdateProgress)),
                 Until(() => UsbDockFirmwareUpdate.FirmwareUpdateState == FirmwareUpdateState.WaitingForDisconnect),
-                Until(() => OnScreen<FirmwareUpdatePage>()?.StatusRow1 == OnScreen<FirmwareUpdatePage>()?.AlmostDoneText),
+                Until(AlmostDone),
                 "screen",
                 // The person power cycles the dock: it goes away and comes back with the new firmware.
                 (Action)(() => Dock("SN21", "2.1.0", connected: false)),
@@ -236,7 +239,7 @@ namespace DeviceHub.Tests
             Session(new[] { "dh-firmware-update:?address=SN24" }, Until(() => OnScreen<FirmwareUpdatePage>()?.Device != null), seen());
             Session(new[] { "updateaction|dock|SN24" }, Until(ButtonReady), seen());
             var toast = Session(new[] { "{type=toast,target=updatepage,targetparameter=||Dock}" }, Until(ButtonReady), seen(), "screen");
-            var finished = Session(new[] { "updateactionfinished|dock|SN24" }, Until(() => OnScreen<FirmwareUpdatePage>()?.StatusRow1 == OnScreen<FirmwareUpdatePage>()?.AlmostDoneText), "screen");
+            var finished = Session(new[] { "updateactionfinished|dock|SN24" }, Until(AlmostDone), "screen");
 
             Assert.Equal(new[] { "SN24", "SN24", "SN24" }, opened);
             Assert.Contains("\"NLNokiaDeviceHubUpdateButtonText\"  enabled  visible", Shown(toast, "Button"));

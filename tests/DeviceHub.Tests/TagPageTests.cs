@@ -69,6 +69,13 @@ namespace DeviceHub.Tests
         /// <summary>The person waits until the tag's page has connected it.</summary>
         private static Action Connects(ulong address) => Until(() => SettingsFactory.ForDevice(address).ConnectionState == ConnectionState.Connected);
 
+        /// <summary>The person waits until count quiet zones are saved and the quiet-zone page lists them again.</summary>
+        private static Action Saved(int count) => () =>
+        {
+            Until(() => WifiQuietZoneListsSettings.Instance.GetSavedSsidList().Count == count)();
+            Until(() => OnScreen<QuietZonePage>()?.WifiData.Count == count)();
+        };
+
         /// <summary>
         /// The app has known the paired tags since an earlier start. In one test process the app's device list outlives
         /// each start, so a tag it has not seen yet would count as just paired, which runs the pairing setup.
@@ -191,13 +198,6 @@ namespace DeviceHub.Tests
             Assert.Contains(printed, l => l.StartsWith("tile: " + address + " updated: ") && l.Contains("_Keys.png"));
             Assert.Contains("Ic_UseFindConfigure_TreasureTag_Keys.png", Shown(printed, "UseTagMainBar.TagIconImage"));
         }
-
-        /// <summary>The person waits until the quiet zones saved number count, and the list they show is redrawn.</summary>
-        private static Action Saved(int count) => () =>
-        {
-            Until(() => WifiQuietZoneListsSettings.Instance.GetSavedSsidList().Count == count)();
-            Until(() => OnScreen<QuietZonePage>()?.WifiData.Count == count)();
-        };
 
         [Fact]
         public void QuietZonesListTheWifiProfilesSaveAndRemoveChoicesAndLaunchTheWifiSettings()

@@ -895,50 +895,6 @@ namespace Windows.UI.Xaml.Controls
         public IconElement Icon { get; set; }
     }
 
-    public enum ContentDialogResult
-    {
-        None = 0,
-        Primary = 1,
-        Secondary = 2,
-    }
-
-    /// <summary>A dialog with up to two buttons: ShowAsync prints one line and waits for `answer N` (0 primary,
-    /// 1 secondary) or `back` (none).</summary>
-    public class ContentDialog : ContentControl, IOpenDialog
-    {
-        private TaskCompletionSource<ContentDialogResult> _result;
-
-        public object Title { get; set; }
-
-        public string PrimaryButtonText { get; set; }
-
-        public string SecondaryButtonText { get; set; }
-
-        public IAsyncOperation<ContentDialogResult> ShowAsync()
-        {
-            if (_result != null && !_result.Task.IsCompleted) throw new InvalidOperationException("The dialog is already open.");
-            _result = new TaskCompletionSource<ContentDialogResult>();
-            var buttons = new List<string>();
-            if (!string.IsNullOrEmpty(PrimaryButtonText)) buttons.Add("[0] " + PrimaryButtonText);
-            if (!string.IsNullOrEmpty(SecondaryButtonText)) buttons.Add("[1] " + SecondaryButtonText);
-            PhoneRoot.Print("dialog: " + XamlTree.TextOf(Title) + " | " + XamlTree.TextOf(Content) + (buttons.Count > 0 ? " " + string.Join(" ", buttons) : string.Empty));
-            OpenDialogs.Open(this);
-            return new AsyncOperation<ContentDialogResult>(_result.Task);
-        }
-
-        bool IOpenDialog.Answer(int index)
-        {
-            ContentDialogResult result;
-            if (index < 0) result = ContentDialogResult.None;
-            else if (index == 0 && !string.IsNullOrEmpty(PrimaryButtonText)) result = ContentDialogResult.Primary;
-            else if (index == 1 && !string.IsNullOrEmpty(SecondaryButtonText)) result = ContentDialogResult.Secondary;
-            else return false;
-            OpenDialogs.Close(this);
-            _result.TrySetResult(result);
-            return true;
-        }
-    }
-
     public class MenuFlyoutItemBase : Control
     {
     }

@@ -70,13 +70,21 @@ namespace DeviceHub.App.Common
                     nextPageIndex++;
                 }
 
-                LoadState?.Invoke(this, new LoadStateEventArgs(e.Parameter, null));
+                var handler = LoadState;
+                if (handler != null)
+                {
+                    handler(this, new LoadStateEventArgs(e.Parameter, null));
+                }
             }
             else
             {
                 object pageState;
                 frameState.TryGetValue(_pageKey, out pageState);
-                LoadState?.Invoke(this, new LoadStateEventArgs(e.Parameter, (Dictionary<string, object>)pageState));
+                var handler = LoadState;
+                if (handler != null)
+                {
+                    handler(this, new LoadStateEventArgs(e.Parameter, (Dictionary<string, object>)pageState));
+                }
             }
         }
 
@@ -85,7 +93,12 @@ namespace DeviceHub.App.Common
             HardwareButtons.BackPressed -= OnBackPressed;
 
             var pageState = new Dictionary<string, object>();
-            SaveState?.Invoke(this, new SaveStateEventArgs(pageState));
+            var handler = SaveState;
+            if (handler != null)
+            {
+                handler(this, new SaveStateEventArgs(pageState));
+            }
+
             if (_pageKey != null)
             {
                 SuspensionManager.SessionStateForFrame(_page.Frame)[_pageKey] = pageState;

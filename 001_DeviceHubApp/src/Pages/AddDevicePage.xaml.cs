@@ -218,7 +218,8 @@ namespace DeviceHub.App.Pages
 
         private void OnNearbyAccessoryTapped(object sender, TappedRoutedEventArgs e)
         {
-            var device = (sender as FrameworkElement)?.DataContext as BaseDevice;
+            var element = sender as FrameworkElement;
+            var device = element == null ? null : element.DataContext as BaseDevice;
             if (device == null || _isPairingOngoing)
             {
                 return;

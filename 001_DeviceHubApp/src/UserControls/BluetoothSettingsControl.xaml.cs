@@ -1,5 +1,6 @@
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Common;
 using Common.Models;
 
 namespace DeviceHub.App.UserControls
@@ -11,9 +12,6 @@ namespace DeviceHub.App.UserControls
     /// </summary>
     public sealed partial class BluetoothSettingsControl : UserControl
     {
-        private const string LongPressKey = "ownactionkeylong";
-        private const string DoublePressKey = "ownactionkeydouble";
-
         /// <summary>
         /// Set while the switches take the kept settings, so their Toggled events do not send the
         /// same values back to the accessory.
@@ -96,28 +94,28 @@ namespace DeviceHub.App.UserControls
         private void OnLongPressSetClick(object sender, RoutedEventArgs e)
         {
             if (Device == null) return;
-            Device.SetSpeedDial(LongPressKey, LongPressContactTextBox.Text, LongPressNumberTextBox.Text);
+            Device.SetSpeedDial(RPCDefinitions.KUIKKA_DEVICE_OWN_ACTION_KEY_LONG, LongPressContactTextBox.Text, LongPressNumberTextBox.Text);
             ShowSettings();
         }
 
         private void OnLongPressResetClick(object sender, RoutedEventArgs e)
         {
             if (Device == null) return;
-            Device.ResetSpeedDial(LongPressKey);
+            Device.ResetSpeedDial(RPCDefinitions.KUIKKA_DEVICE_OWN_ACTION_KEY_LONG);
             ShowSettings();
         }
 
         private void OnDoublePressSetClick(object sender, RoutedEventArgs e)
         {
             if (Device == null) return;
-            Device.SetSpeedDial(DoublePressKey, DoublePressContactTextBox.Text, DoublePressNumberTextBox.Text);
+            Device.SetSpeedDial(RPCDefinitions.KUIKKA_DEVICE_OWN_ACTION_KEY_DOUBLE, DoublePressContactTextBox.Text, DoublePressNumberTextBox.Text);
             ShowSettings();
         }
 
         private void OnDoublePressResetClick(object sender, RoutedEventArgs e)
         {
             if (Device == null) return;
-            Device.ResetSpeedDial(DoublePressKey);
+            Device.ResetSpeedDial(RPCDefinitions.KUIKKA_DEVICE_OWN_ACTION_KEY_DOUBLE);
             ShowSettings();
         }
     }

@@ -5,20 +5,20 @@ namespace DeviceHub.App.TreasureTag.UserControls
 {
     /// <summary>
     /// The first-use step that shows how the tag's button is used: an animation started and
-    /// stopped by the page, for the tag model it is told.
+    /// stopped by the page.
     /// </summary>
     public sealed partial class FtuButtonAnimationControl : UserControl
     {
-        public AccessoryId _deviceId;
-
         public FtuButtonAnimationControl()
         {
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The animation is the same for every tag model.
+        /// </summary>
         public void SetDeviceType(AccessoryId deviceId)
         {
-            _deviceId = deviceId;
         }
 
         public void StartAnimation()

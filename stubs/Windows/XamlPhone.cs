@@ -453,9 +453,8 @@ namespace DeviceHub.Stubs
             Focus(textBox);
             textBox.Text = text;
             // The keys are let go as the text goes in: KeyUp for the last one (a letter's, digit's or space's key code
-            // is its upper-case character; any other key counts as none).
-            if (text.Length == 0) return;
-            var last = char.ToUpperInvariant(text[text.Length - 1]);
+            // is its upper-case character; any other key, and the one that clears the box, counts as none).
+            var last = text.Length == 0 ? '\0' : char.ToUpperInvariant(text[text.Length - 1]);
             var key = (last >= 'A' && last <= 'Z') || (last >= '0' && last <= '9') || last == ' ' ? last : 0;
             textBox.RaiseKeyUp(new KeyRoutedEventArgs((Windows.System.VirtualKey)key) { OriginalSource = textBox });
         }

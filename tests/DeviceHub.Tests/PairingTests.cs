@@ -76,6 +76,8 @@ namespace DeviceHub.Tests
 
                 Assert.Contains("bt: inquiry None", app.Type("hide"));
                 Assert.Contains("bt: inquiry General", app.Type("show"));
+                File.AppendAllText(Path.Combine(Root, "bt", "inrange.txt"), "001A7DDA7199|BH-121|0x240404|-55\n");
+                app.ScreenUntil(s => s.Contains("items=[BH-121 | Nokia Treasure Tag | Nokia Wireless Charger | BH-121]"), "the accessory that came in reach after the search started again");
                 Assert.Contains("bt: inquiry None", app.Type("back"));
                 Assert.Contains("page: DeviceHub.App.Pages.MainPage", app.Screen());
                 app.QuitCleanly();
@@ -114,6 +116,7 @@ namespace DeviceHub.Tests
             Assert.True(SetUpKept(Headset));
         }
 
+        /// <summary>A name typed and then cleared leaves the tag its own name.</summary>
         [Fact]
         public void TagFirstTimeSetupSavesTheNameAndIconAndWalksTheSteps()
         {
@@ -121,6 +124,7 @@ namespace DeviceHub.Tests
             {
                 Pair(app, 1, "DeviceHub.App.TreasureTag.Pages.TreasureTagFtuPage");
                 app.Type("type NameTextBox Keys");
+                app.Type("type NameTextBox");
                 app.Type("tap NextButton");
                 Assert.Contains("TagIconSelector  FtuReminderSelectionControl  enabled  visible", app.Screen());
                 app.Type("pick TagIconSelector.TagIconSelector 3");
@@ -129,12 +133,12 @@ namespace DeviceHub.Tests
                 app.Type("tap NextButton");
                 Assert.Contains("ButtonAnimationControl  FtuButtonAnimationControl  enabled  visible", app.Screen());
                 app.Type("tap NextButton");
-                Assert.Contains("items=[Keys Paired]", List(app.Screen()));
+                Assert.Contains("items=[Nokia Treasure Tag Paired]", List(app.Screen()));
                 app.Type("tap PairedDevicesList[0]");
                 Assert.Contains("page: DeviceHub.App.TreasureTag.Pages.TreasureTagPage", app.Screen());
                 app.QuitCleanly();
             }
-            Assert.Equal("Keys", (string)SettingsOf(Tag)["NickName"][1]);
+            Assert.Equal("", (string)SettingsOf(Tag)["NickName"][1]);
             Assert.Equal("3", (string)SettingsOf(Tag)["TagIconType"][1]);
             Assert.True(SetUpKept(Tag));
         }

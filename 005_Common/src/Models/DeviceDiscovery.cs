@@ -288,6 +288,12 @@ namespace Common.Models
             // Start inquiry animation, ignoring platform timeout for inquiry
             IsInquiryOngoing = true;
 
+            // Register to callback again, if a stop unregistered it
+            if (_registrationHandle == 0)
+            {
+                _observer.RegisterCallback(this, out _registrationHandle);
+            }
+
             // Invoke BT layer on the UI thread
             Execute.OnUiThread(() => _controller.SetInquiryMode(InquiryMode.General));
         }
@@ -297,10 +303,11 @@ namespace Common.Models
         /// </summary>
         public void StopInquiry()
         {
-            // Unregistering the callback ends all later device and RSSI updates, so Inquire after
-            // this gets no results unless a new instance is used.
+            // Unregistering the callback ends all later device and RSSI updates until Inquire
+            // registers it again.
             IsInquiryOngoing = false;
             _observer.UnregisterCallback(_registrationHandle);
+            _registrationHandle = 0;
 
             // Invoke BT layer on the UI thread
             Execute.OnUiThread(() => _controller.SetInquiryMode(InquiryMode.None));

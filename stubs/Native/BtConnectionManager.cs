@@ -423,7 +423,7 @@ namespace BtConnectionManager
         {
             lock (Lock)
             {
-                var file = FileOf(address);
+                var file = ServiceDevices.FileOf(address);
                 if (file == null) return;
                 var lines = File.ReadAllLines(file).Where(line => !line.Trim().StartsWith("state|", StringComparison.Ordinal)).ToList();
                 lines.Add("state|" + state);
@@ -438,7 +438,7 @@ namespace BtConnectionManager
         {
             lock (Lock)
             {
-                var folder = Folder();
+                var folder = ServiceDevices.Folder();
                 if (folder == null) return;
                 var hex = BluetoothStack.Hex(accessory.Address).ToLowerInvariant();
                 var lines = new List<string>
@@ -450,7 +450,7 @@ namespace BtConnectionManager
                     "state|BDS_PAIRED",
                 };
                 Directory.CreateDirectory(folder);
-                File.WriteAllLines(FileOf(accessory.Address) ?? Path.Combine(folder, "bt_" + BluetoothStack.Hex(accessory.Address)), lines);
+                File.WriteAllLines(ServiceDevices.FileOf(accessory.Address) ?? Path.Combine(folder, "bt_" + BluetoothStack.Hex(accessory.Address)), lines);
                 Tell(lines);
             }
         }
@@ -460,7 +460,7 @@ namespace BtConnectionManager
         {
             lock (Lock)
             {
-                var file = FileOf(address);
+                var file = ServiceDevices.FileOf(address);
                 if (file == null) return;
                 var lines = File.ReadAllLines(file).Where(line => !line.Trim().StartsWith("state|", StringComparison.Ordinal)).ToList();
                 File.Delete(file);
@@ -477,34 +477,6 @@ namespace BtConnectionManager
             var temporary = Path.Combine(PhoneRoot.Folder("service"), name + ".tmp");
             File.WriteAllLines(temporary, lines);
             File.Move(temporary, Path.Combine(events, name));
-        }
-
-        /// <summary>The file in the service's devices folder whose btaddress is this address (hex with ':', or decimal).</summary>
-        private static string FileOf(ulong address)
-        {
-            var folder = Folder();
-            if (folder == null || !Directory.Exists(folder)) return null;
-            foreach (var file in Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal))
-            {
-                var line = File.ReadAllLines(file).Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("btaddress|", StringComparison.Ordinal));
-                if (line == null) continue;
-                var text = line.Substring("btaddress|".Length).Trim();
-                ulong value;
-                var parsed = text.Contains(':')
-                    ? ulong.TryParse(text.Replace(":", string.Empty), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value)
-                    : ulong.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
-                if (parsed && value == address) return file;
-            }
-            return null;
-        }
-
-        /// <summary>The service's devices folder (its configuration's deviceFileRoot) under the phone root.</summary>
-        private static string Folder()
-        {
-            var root = new DeviceHub.ServiceWrapper.DeviceHubConfig().GetDeviceHubConfig().Split('|')
-                .Select(entry => entry.Split(new[] { '=' }, 2))
-                .FirstOrDefault(entry => entry.Length == 2 && entry[0] == "deviceFileRoot");
-            return root == null ? null : PhoneRoot.Map(root[1]);
         }
     }
 }

@@ -4,6 +4,7 @@
 // service would do to the phone or an accessory prints one line ("rpc: ...") and answers 0, the success code.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DeviceHub.Stubs;
@@ -399,15 +400,48 @@ namespace DeviceHub.ServiceWrapper
 
         private static bool IsDockConnected(string serialNumber)
         {
-            var devices = new DeviceHubConfig().GetDeviceHubConfig().Split('|')
-                .Select(entry => entry.Split(new[] { '=' }, 2))
-                .FirstOrDefault(entry => entry.Length == 2 && entry[0] == "deviceFileRoot");
-            if (devices == null) return false;
-            var folder = PhoneRoot.Map(devices[1]);
-            if (!Directory.Exists(folder)) return false;
+            var folder = ServiceDevices.Folder();
+            if (folder == null || !Directory.Exists(folder)) return false;
             return Directory.GetFiles(folder)
                 .Select(file => File.ReadAllLines(file).Select(line => line.Trim()).ToList())
                 .Any(lines => lines.Contains("eventname|usbdockevent") && lines.Contains("usbserialnumber|" + serialNumber) && lines.Contains("connected|1"));
+        }
+    }
+}
+
+namespace DeviceHub.Stubs
+{
+    using DeviceHub.ServiceWrapper;
+
+    /// <summary>The phone's service's device files, one a paired accessory.</summary>
+    public static class ServiceDevices
+    {
+        /// <summary>The file in the service's devices folder whose btaddress is this address (hex with ':', or decimal).</summary>
+        public static string FileOf(ulong address)
+        {
+            var folder = Folder();
+            if (folder == null || !Directory.Exists(folder)) return null;
+            foreach (var file in Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal))
+            {
+                var line = File.ReadAllLines(file).Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("btaddress|", StringComparison.Ordinal));
+                if (line == null) continue;
+                var text = line.Substring("btaddress|".Length).Trim();
+                ulong value;
+                var parsed = text.Contains(':')
+                    ? ulong.TryParse(text.Replace(":", string.Empty), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value)
+                    : ulong.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
+                if (parsed && value == address) return file;
+            }
+            return null;
+        }
+
+        /// <summary>The service's devices folder (its configuration's deviceFileRoot) under the phone root.</summary>
+        public static string Folder()
+        {
+            var root = new DeviceHubConfig().GetDeviceHubConfig().Split('|')
+                .Select(entry => entry.Split(new[] { '=' }, 2))
+                .FirstOrDefault(entry => entry.Length == 2 && entry[0] == "deviceFileRoot");
+            return root == null ? null : PhoneRoot.Map(root[1]);
         }
     }
 }

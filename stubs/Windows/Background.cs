@@ -132,7 +132,7 @@ namespace Windows.ApplicationModel.Background
 
         public bool MaintainConnection { get; set; }
 
-        /// <summary>The trigger for a device the phone knows (present under root/gatt), else null.</summary>
+        /// <summary>The trigger for a device the phone knows (one BluetoothLEDevice answers), else null.</summary>
         public static IAsyncOperation<DeviceConnectionChangeTrigger> FromIdAsync(string deviceId)
         {
             return AsyncOperation<DeviceConnectionChangeTrigger>.Run(async () =>

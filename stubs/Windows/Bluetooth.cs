@@ -1,6 +1,7 @@
 // Stand-in for the platform's Windows.Devices.Bluetooth, GenericAttributeProfile and Enumeration: a BLE
 // accessory is a folder root/gatt/<ADDRESS> (12 hex digits) under the phone root; a present folder is a
-// reachable, connected device. Each characteristic is a file in it named by its uuid, holding its value in hex:
+// reachable, connected device; a paired accessory without one (a device file of the phone's service names its
+// address) is answered disconnected. Each characteristic is a file in it named by its uuid, holding its value in hex:
 // a read returns the file, a write replaces it and prints one line; a change of the file by anyone else raises
 // ValueChanged. The optional file "name" holds the device's name, "consent" its access status
 // (Allowed when absent).
@@ -89,7 +90,8 @@ namespace Windows.Devices.Bluetooth
 
         public static IAsyncOperation<BluetoothLEDevice> FromBluetoothAddressAsync(ulong address)
         {
-            return AsyncOperation<BluetoothLEDevice>.FromResult(Directory.Exists(Folder(address)) ? new BluetoothLEDevice(address) : null);
+            var known = Directory.Exists(Folder(address)) || ServiceDevices.FileOf(address) != null;
+            return AsyncOperation<BluetoothLEDevice>.FromResult(known ? new BluetoothLEDevice(address) : null);
         }
 
         public static IAsyncOperation<BluetoothLEDevice> FromIdAsync(string deviceId)

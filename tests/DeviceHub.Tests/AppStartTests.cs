@@ -129,7 +129,11 @@ namespace DeviceHub.Tests
                 Opens("tap AppBarAboutButton", "DeviceHub.App.Pages.AboutPage");
                 Opens("back", "DeviceHub.App.Pages.MainPage");
                 Opens("tap AppBarLvtTestsButton", "DeviceHub.App.Pages.LvtTestsPage");
+                Opens("tap TreasureTagFTUButton", "DeviceHub.App.TreasureTag.Pages.TreasureTagFtuPage");
+                Assert.Contains("NameTextBox  TextBox  \"Nokia Treasure Tag\"", app.Screen());
+                Opens("back", "DeviceHub.App.Pages.LvtTestsPage");
                 Opens("tap NavigateToRestartPageButton", "DeviceHub.App.Pages.RestartPage");
+                Assert.Contains("RestartText  TextBlock  \"NLNokiaDeviceHubRestartToastText\"", app.Screen());
                 app.QuitCleanly();
             }
         }

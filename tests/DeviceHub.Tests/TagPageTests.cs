@@ -155,13 +155,15 @@ namespace DeviceHub.Tests
             const ulong address = 0x001A7D000102;
             Tag(address);
 
-            var printed = Session(address, "tap UserControl.ConnectButton", Connects(address), "tap AppBarPinButton",
+            // The tag's file says connected, but the mute is offered only once the app has connected the tag itself.
+            var printed = Session(address, "screen", "tap UserControl.ConnectButton", Connects(address), "tap AppBarPinButton",
                 Printed("tile: " + address + " pinned"), "tap AppBarMuteButton", Printed("_Muted_"), "screen");
 
+            Assert.DoesNotContain("  enabled", Shown(printed, "AppBarMuteButton", 0));
             Assert.True(SettingsFactory.ForDevice(address).IsMutedManually);
             Assert.Contains(Write(address, "00"), printed);
             Assert.Contains(printed, l => l.StartsWith("tile: " + address + " updated: ") && l.Contains("_Muted_"));
-            Assert.Contains("\"NLDevicehubAlertofftagText\"", Shown(printed, "AppBarMuteButton"));
+            Assert.Contains("\"NLDevicehubAlertofftagText\"", Shown(printed, "AppBarMuteButton", 1));
 
             printed = Session(address, "tap AppBarMuteButton", Printed(Write(address, "02")));
             Assert.False(SettingsFactory.ForDevice(address).IsMutedManually);

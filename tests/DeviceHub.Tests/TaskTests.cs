@@ -298,6 +298,18 @@ namespace DeviceHub.Tests
             await Run(new AutoReconnectTask(), new DeviceConnectionChangeTriggerDetails(DeviceId(address)));
 
             Assert.True(Connection.ForDeviceId(DeviceId(address)).IsConnected);
+
+            // A paired charger gone out of reach fails to connect; a second failure within two seconds is a loop, and
+            // the task's registration goes.
+            const ulong away = 0x001a7d0011c2;
+            Device("away", "eventname|btdeviceevent", "name|Nokia Wireless Charger", "btaddress|00:1a:7d:00:11:c2", "state|BDS_PAIRED");
+            Accessory(away, (ChargerGatt.LightIntensity, "00"));
+            await Common.WirelessCharger.BackgroundTaskHelper.RegisterAutoReconnectTask(await BluetoothLEDevice.FromBluetoothAddressAsync(away));
+            var registration = Registration("1a7d0011c2");
+            Directory.Delete(Path.Combine(Root, "gatt", away.ToString("X12")), true);
+            await Run(new AutoReconnectTask(), new DeviceConnectionChangeTriggerDetails(DeviceId(away)), registration);
+            await Run(new AutoReconnectTask(), new DeviceConnectionChangeTriggerDetails(DeviceId(away)), registration);
+            Assert.DoesNotContain(BackgroundTaskRegistration.AllTasks.Values, t => t.Name == "1a7d0011c2");
         }
 
         [Fact]

@@ -345,8 +345,8 @@ namespace DeviceHub.App.Pages
 
         private void TreasureTagFTUButton_Click(object sender, Windows.UI.Xaml.RoutedEventArgs e)
         {
-
-            this.Frame.Navigate(typeof(TreasureTag.Pages.TreasureTagFtuPage));  // Launch the treasure tag FTU
+            Device device = DeviceHubWP.App.PairedDeviceContainer.PairedDevices.FirstOrDefault(d => d.AccessoryId == AccessoryId.TreasureTag);
+            this.Frame.Navigate(typeof(TreasureTag.Pages.TreasureTagFtuPage), device);  // Launch the treasure tag FTU
         }
 
         private void WirelessChargerFTUButton_Click(object sender, Windows.UI.Xaml.RoutedEventArgs e)

@@ -1,4 +1,5 @@
 using Windows.UI.Xaml.Controls;
+using Common.Utils;
 
 namespace DeviceHub.App.Pages
 {
@@ -7,6 +8,7 @@ namespace DeviceHub.App.Pages
         public RestartPage()
         {
             this.InitializeComponent();
+            RestartText.Text = LocalizationManager.GetString("NLNokiaDeviceHubRestartToastText");
         }
     }
 }

@@ -1,5 +1,7 @@
+using System.ComponentModel;
 using System.Threading.Tasks;
 using Common.Gatt;
+using Common.Models;
 using Common.TreasureTag;
 using Common.Utils;
 
@@ -17,6 +19,7 @@ namespace DeviceHub.App.TreasureTag.ViewModels
         public TreasureTagPageViewModel(TreasureTagDevice treasureTagDevice)
         {
             TreasureTagDevice = treasureTagDevice;
+            TreasureTagDevice.Settings.PropertyChanged += OnSettingsPropertyChanged;
             UpdateManualMuteUnMuteEnabled();
         }
 
@@ -89,11 +92,20 @@ namespace DeviceHub.App.TreasureTag.ViewModels
         }
 
         /// <summary>
-        /// Muting by hand is offered only for a connected tag that has a link-loss alert.
+        /// Muting by hand is offered only for a tag with a link-loss alert that the app has
+        /// connected itself (the kept connection state), as the alert write needs.
         /// </summary>
         public void UpdateManualMuteUnMuteEnabled()
         {
-            IsManualMuteUnMuteEnabled = TreasureTagDevice.IsConnected && TagAlertHelper.IsTagAlertSupported(TreasureTagDevice.AccessoryId);
+            IsManualMuteUnMuteEnabled = TreasureTagDevice.Settings.ConnectionState == ConnectionState.Connected && TagAlertHelper.IsTagAlertSupported(TreasureTagDevice.AccessoryId);
+        }
+
+        private void OnSettingsPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == AccessorySettings.ConnectionStateKey)
+            {
+                UpdateManualMuteUnMuteEnabled();
+            }
         }
 
         private async void PlayTagAlert(bool isOn)

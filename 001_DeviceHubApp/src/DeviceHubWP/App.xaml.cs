@@ -560,6 +560,11 @@ namespace DeviceHubWP
                 // device list being searched is up to date with the event.
                 Execute.OnUiThread( () =>
                                     {
+                                        if (_deviceContainer == null)
+                                        {
+                                            return;
+                                        }
+
                                         _deviceContainer.ScanDevices(RpcInterface);
 
                                         Device deviceEvent = DeviceParser.Parse(dhEvent, RpcInterface);
@@ -583,6 +588,11 @@ namespace DeviceHubWP
                 Tracer.Trace("USB dock event");
                 Execute.OnUiThread(() =>
                                    {
+                                       if (_deviceContainer == null)
+                                       {
+                                           return;
+                                       }
+
                                        _deviceContainer.ScanDevices(RpcInterface);
                                        Device deviceEvent = DeviceParser.Parse(dhEvent, RpcInterface);
 

@@ -367,9 +367,9 @@ namespace DeviceHub.App.Pages
             this.NoAccessoryFoundTextBlock.Visibility = Visibility.Collapsed;
             DiscoveredDevicesList.Visibility = Visibility.Visible;
 
-            // Unlike StartDiscovery, this call does not restart the timers, does not reattach the
-            // collection handler, and does not check whether an inquiry is already running.
-            _discovery.Inquire();
+            // StartDiscovery restarts the timers, reattaches the collection handler and checks
+            // whether an inquiry is already running.
+            StartDiscovery();
         }
 
         private void OnCantFindAccessoryTextTapped(object sender, TappedRoutedEventArgs e)

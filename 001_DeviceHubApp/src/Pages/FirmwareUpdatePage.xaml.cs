@@ -897,6 +897,7 @@ namespace DeviceHub.App.Pages
                 if ( rc != 0 )
                 {
                     Tracer.Trace( "update start failed: " + rc );
+                    UiState = UiState.Error;
                 }
                 else
                 {

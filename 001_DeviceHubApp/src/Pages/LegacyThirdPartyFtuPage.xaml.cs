@@ -94,6 +94,7 @@ namespace DeviceHub.App.Pages
             else
             {
                 Tracer.Trace("Device is null.");
+                return;
             }
 
             FirstTimeUse.SetFtuStarted(this._device.BluetoothAddress);
@@ -116,7 +117,8 @@ namespace DeviceHub.App.Pages
         private void SetDefaultActionWhenConnected()
         {
             //SmartCovers don't handle the the RPC, unless they are X7
-            if (this._device.AccessoryId != AccessoryId.None &&
+            if (this._device != null &&
+                this._device.AccessoryId != AccessoryId.None &&
                 this._device.AccessoryId != AccessoryId.KH06 &&
                 this._device.AccessoryId != AccessoryId.H5X &&
                 this._device.AccessoryId != AccessoryId.H5XP &&

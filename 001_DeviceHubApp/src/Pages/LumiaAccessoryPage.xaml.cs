@@ -83,7 +83,7 @@ namespace DeviceHub.App.Pages
         {
             if (e.PageState != null)
             {
-                var restoredPivotName = e.PageState["pivot"] as string;
+                var restoredPivotName = e.PageState.ContainsKey("pivot") ? e.PageState["pivot"] as string : null;
                 if (null != restoredPivotName)
                 {
                     // The entry is removed once read, so this saved tab is applied only once from
@@ -147,6 +147,10 @@ namespace DeviceHub.App.Pages
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             TelemetryClient.Current.WriteInfo(TelemetryEventNames.PageNavigatedTo, new { pageName = this.GetType().Name });
+            this.navigationHelper.LoadState -= this.NavigationHelper_LoadState;
+            this.navigationHelper.LoadState += this.NavigationHelper_LoadState;
+            this.navigationHelper.SaveState -= this.NavigationHelper_SaveState;
+            this.navigationHelper.SaveState += this.NavigationHelper_SaveState;
             this.navigationHelper.OnNavigatedTo(e);
 
             // Caching is off by default so each visit builds a fresh page; OnMapTapped switches it
@@ -174,6 +178,12 @@ namespace DeviceHub.App.Pages
                 _device.PropertyChanged += OnDevicePropertyChanged;
                 this.Map.MapStatusChanged -= this.Map_MapStatusChanged;
                 this.Map.MapStatusChanged += this.Map_MapStatusChanged;
+                this.AppBarPinButton.Click -= this.OnPinClick;
+                this.AppBarPinButton.Click += this.OnPinClick;
+                this.AppBarDisconnectButton.Click -= this.OnDisconnectClick;
+                this.AppBarDisconnectButton.Click += this.OnDisconnectClick;
+                this.AppBarRemoveButton.Click -= this.OnAppBarRemoveClicked;
+                this.AppBarRemoveButton.Click += this.OnAppBarRemoveClicked;
                 this.ApplicationGrid.SetBluetoothDevice(_device);
                 this.EventsControl.SetBluetoothDevice(_device);
                 Window.Current.VisibilityChanged -= OnWindowVisibilityChanged;
@@ -304,7 +314,11 @@ namespace DeviceHub.App.Pages
 
         private void ResetSettings(object sender, UnpairCompletedEventArgs e)
         {
-            _device.UnpairCompleted -= this.ResetSettings;
+            var unpairedDevice = sender as BluetoothDevice;
+            if (unpairedDevice != null)
+            {
+                unpairedDevice.UnpairCompleted -= this.ResetSettings;
+            }
             // Cleanup uses the address carried by the event rather than _device.
             TileManager.RemoveDeviceTile(e.BluetoothAddress);
             AccessorySettings settings = SettingsFactory.ForDevice(e.BluetoothAddress);

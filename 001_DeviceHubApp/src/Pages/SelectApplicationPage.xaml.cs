@@ -155,9 +155,10 @@ namespace DeviceHub.App.Pages
             {
                 if (IsMultiSelect)
                 {
-                    // The ListView allows only one selected row. Each tap marks another item, and
-                    // earlier items keep IsSelected, so the marks add up across taps.
-                    item.IsSelected = true;
+                    // The ListView allows only one selected row. Each tap toggles the item's mark,
+                    // and other items keep IsSelected, so the marks add up across taps.
+                    item.IsSelected = !item.IsSelected;
+                    ApplicationList.SelectedItem = null;
                     return;
                 }
 

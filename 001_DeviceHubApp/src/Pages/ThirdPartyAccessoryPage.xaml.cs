@@ -72,7 +72,7 @@ namespace DeviceHub.App.Pages
         {
             if (e.PageState != null)
             {
-                string savedPivot = e.PageState["pivot"] as string;
+                string savedPivot = e.PageState.ContainsKey("pivot") ? e.PageState["pivot"] as string : null;
                 if (savedPivot != null)
                 {
                     // The key is removed once it is read, so a later load does not apply the same
@@ -121,6 +121,11 @@ namespace DeviceHub.App.Pages
         {
             TelemetryClient.Current.WriteInfo(TelemetryEventNames.PageNavigatedTo, new { PageName = this.GetType().Name });
 
+            _navigationHelper.LoadState -= this.NavigationHelper_LoadState;
+            _navigationHelper.LoadState += this.NavigationHelper_LoadState;
+            _navigationHelper.SaveState -= this.NavigationHelper_SaveState;
+            _navigationHelper.SaveState += this.NavigationHelper_SaveState;
+
             _navigationHelper.OnNavigatedTo(e);
 
             this.NavigationCacheMode = NavigationCacheMode.Disabled;
@@ -148,6 +153,13 @@ namespace DeviceHub.App.Pages
 
             PhoneBattery.Instance.PropertyChanged -= this.OnPhoneBatteryPropertyChanged;
             PhoneBattery.Instance.PropertyChanged += this.OnPhoneBatteryPropertyChanged;
+
+            AppBarPinButton.Click -= this.OnPinClick;
+            AppBarPinButton.Click += this.OnPinClick;
+            AppBarDisconnectButton.Click -= this.OnDisconnectClick;
+            AppBarDisconnectButton.Click += this.OnDisconnectClick;
+            RemovAppBarButton.Click -= this.OnAppBarRemoveClicked;
+            RemovAppBarButton.Click += this.OnAppBarRemoveClicked;
 
             this.ApplicationGrid.SetBluetoothDevice(_device);
             this.EventsControl.SetBluetoothDevice(_device);

@@ -189,6 +189,11 @@ namespace DeviceHub.App.UserControls
                     map.Open();
                 }
 
+                if (map._lastSeenControl == null)
+                {
+                    return;
+                }
+
                 var storyboard = new Storyboard();
 
                 DoubleAnimation animationOpacity = new DoubleAnimation();
@@ -559,6 +564,7 @@ namespace DeviceHub.App.UserControls
                 MapControl = new MapControl();
                 // The map starts invisible. RefreshAccessoryIcon decides when to show it.
                 MapControl.Opacity = 0;
+                _mapUiState = MapUIState.Unknown;
 
                 // Added after MapOffGrid and OnMapLayer, so the map draws above them.
                 this.RootControl.Children.Add(MapControl);
@@ -768,12 +774,16 @@ namespace DeviceHub.App.UserControls
             {
                 _locator.StatusChanged -= OnLocatorStatusChanged;
                 _locator.PositionChanged -= OnLocatorPositionChanged;
+                _locator = null;
             }
 
             if (LastSeenInfo != null)
             {
                 LastSeenInfo.PropertyChanged -= LastSeenInfo_PropertyChanged;
-                _lastSeenControl.Cleanup();
+                if (_lastSeenControl != null)
+                {
+                    _lastSeenControl.Cleanup();
+                }
                 // This raises LastSeenInfoChanged with null, which goes to RemoveLastSeenInfo.
                 LastSeenInfo = null;
             }
@@ -794,6 +804,18 @@ namespace DeviceHub.App.UserControls
                 MapControl.DataContext = null;
 
                 MapControl = null;
+
+                _accessoryIconSet = false;
+                _currentLocationIcon = null;
+                _lastSeenControl = null;
+                if (_accessoryRootGrid != null)
+                {
+                    _accessoryRootGrid.Children.Clear();
+                }
+                if (_accessoryIconGrid != null)
+                {
+                    _accessoryIconGrid.Children.Clear();
+                }
             }
 
             // The second collection frees objects whose finalizers ran during
@@ -1085,7 +1107,7 @@ namespace DeviceHub.App.UserControls
 
             // This runs before the state switch and leaves _mapUiState unchanged. The map is
             // hidden and the off-map icon is shown whatever state was last applied.
-            if (_locator.LocationStatus == PositionStatus.Disabled)
+            if (_locator != null && _locator.LocationStatus == PositionStatus.Disabled)
             {
                 //NOTE. Do not change ui state here, or location disabling does not work anymore!
                 IsMapEnabled = false;

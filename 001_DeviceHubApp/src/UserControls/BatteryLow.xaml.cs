@@ -37,8 +37,7 @@ namespace DeviceHub.App.UserControls
             {
                 // UserControl is this control's own x:Name, so above 20 the whole control is
                 // collapsed.
-                if (BatteryLevel > 20)
-                    UserControl.Visibility = Visibility.Collapsed;
+                UserControl.Visibility = BatteryLevel > 20 ? Visibility.Collapsed : Visibility.Visible;
                 if (BatteryLevel <= 1)
                     return SegoeFont.SegoeMDL2Icon.Battery0;
                 if (BatteryLevel <= 10)

@@ -145,10 +145,13 @@ namespace Windows.UI.Xaml
         internal DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue)
         {
             Property = property;
+            OldValue = oldValue;
             NewValue = newValue;
         }
 
         public DependencyProperty Property { get; }
+
+        public object OldValue { get; }
 
         public object NewValue { get; }
     }

@@ -51,6 +51,10 @@ namespace DeviceHub.App.UserControls
             if (control == null)
                 return;
 
+            global::Common.Models.LastSeenInformation oldLsi = e.OldValue as global::Common.Models.LastSeenInformation;
+            if (oldLsi != null)
+                oldLsi.PropertyChanged -= control.LastSeenInformation_PropertyChanged;
+
             if (lsi != null)
             {
                 control.LastSeenInformation = lsi;
@@ -121,6 +125,8 @@ namespace DeviceHub.App.UserControls
 
         public void Cleanup()
         {
+            if (LastSeenInformation != null)
+                LastSeenInformation.PropertyChanged -= LastSeenInformation_PropertyChanged;
         }
         #endregion
 

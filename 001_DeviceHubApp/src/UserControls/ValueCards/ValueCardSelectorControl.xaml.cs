@@ -113,9 +113,13 @@ namespace DeviceHub.App.UserControls.ValueCards
                     try
                     {
                         // FirstOrDefault gives null for a type with no template, such as None, and
-                        // that null is added, not skipped; a repeated type adds the same model
+                        // that null is skipped; a repeated type adds the same model
                         // twice.
-                        this.ValueCards.Add(ExistingValueCards.FirstOrDefault(i => i.CardType == valueCardType));
+                        var card = ExistingValueCards.FirstOrDefault(i => i.CardType == valueCardType);
+                        if (card != null)
+                        {
+                            this.ValueCards.Add(card);
+                        }
                     }
                     catch (Exception exp)
                     {

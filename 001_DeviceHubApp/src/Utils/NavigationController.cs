@@ -58,6 +58,7 @@ namespace DeviceHub.App.Utils
             }
             else if (e.Kind == ActivationKind.VoiceCommand)
             {
+                HandleVoiceCommandLaunch(e);
             }
             else if (launchArgs != null)
             {

@@ -1,3 +1,4 @@
+using System;
 using DeviceHub.Tasks.WirelessCharger;
 using Common.WirelessCharger;
 using Windows.ApplicationModel.Background;
@@ -12,11 +13,11 @@ namespace DeviceHub.Tasks
         /// Replaces any existing "AppUpdateTask" registration with a fresh one, so repeated calls
         /// leave a single registration.
         /// </summary>
-        public static void RegisterSoftwareUpdateTask()
+        public static async void RegisterSoftwareUpdateTask()
         {
-            // The access request is started but not awaited, so registration below can run before
+            // The access request is awaited, so registration below runs only after
             // the user answers.
-            var status = BackgroundExecutionManager.RequestAccessAsync();
+            var status = await BackgroundExecutionManager.RequestAccessAsync();
 
             const string appUpdateTaskName = "AppUpdateTask";
 

@@ -143,12 +143,15 @@ namespace DeviceHub.Tasks
         {
             string fullyQualifiedName = backgroundTask.GetType().AssemblyQualifiedName;
 
-            // Removes only the first key that starts with the type name, so a task registered for
-            // several events keeps its other entries.
+            // Removes every key that starts with the type name, so a task registered for
+            // several events loses all of its entries.
             if (_root.Values.Any(i => i.Key.StartsWith(fullyQualifiedName)))
             {
-                var task = _root.Values.FirstOrDefault(i => i.Key.StartsWith(fullyQualifiedName));
-                _root.Values.Remove(task.Key);
+                var tasks = _root.Values.Where(i => i.Key.StartsWith(fullyQualifiedName)).ToList();
+                foreach (var task in tasks)
+                {
+                    _root.Values.Remove(task.Key);
+                }
             }
         }
 

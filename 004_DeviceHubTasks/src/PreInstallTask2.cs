@@ -27,42 +27,51 @@ namespace DeviceHub.Tasks
                 // The method is async void, so the deferral keeps the task alive across the awaits
                 // below.
                 _deferral = taskInstance.GetDeferral();
-                _updater = new DeviceHub.ServiceUpdater.BackgroundUpdate();
-
-                // Removing status on update
-                var configManager = new DeviceHubConfig();
-                // Status -1 marks the task as in progress until the final status is written.
-                configManager.SetPreinstallTaskStatus(-1);
-
-                var updateIfRequired = await _updater.UpdateIfNeeded();
-                var updateStatus = updateIfRequired;
-
-                if (updateStatus)
+                try
                 {
-                    // Init is needed
-                    telemetry.WriteInfo(TelemetryEventNames.BackgroundTaskPreInstallUpdateNeeded);
+                    _updater = new DeviceHub.ServiceUpdater.BackgroundUpdate();
+
+                    // Removing status on update
+                    var configManager = new DeviceHubConfig();
+                    // Status -1 marks the task as in progress until the final status is written.
+                    configManager.SetPreinstallTaskStatus(-1);
+
+                    var updateIfRequired = await _updater.UpdateIfNeeded();
+                    var updateStatus = updateIfRequired;
+
+                    if (updateStatus)
+                    {
+                        // Init is needed
+                        telemetry.WriteInfo(TelemetryEventNames.BackgroundTaskPreInstallUpdateNeeded);
+                    }
+
+                    // Background task registrations are renewed on every install or update.
+                    await BackgroundTaskRegistrar.RegisterTasksOnLaunchOrUpdate();
+
+
+                    // Pre-populate usb dock info
+                    var helper = new UsbDockFirmwareHelper();
+                    await helper.ExtractVersionsData();
+
+
+                    var serviceManager = new DeviceHubConfig();
+                    // The updater status is stored as an integer for the app to read.
+                    var taskStatus = (int)_updater.Status;
+                    serviceManager.SetPreinstallTaskStatus(taskStatus);
+                    Common.Utils.Tracer.Trace("<<<");
+
+                    // Stop measure
+                    telemetry.WriteStop(eventName, new TelemetryPair<bool, string>(updateStatus, _updater.Status.ToString()));
                 }
-
-                // Background task registrations are renewed on every install or update.
-                await BackgroundTaskRegistrar.RegisterTasksOnLaunchOrUpdate();
-
-
-                // Pre-populate usb dock info
-                var helper = new UsbDockFirmwareHelper();
-                await helper.ExtractVersionsData();
-
-
-                var serviceManager = new DeviceHubConfig();
-                // The updater status is stored as an integer for the app to read.
-                var taskStatus = (int)_updater.Status;
-                serviceManager.SetPreinstallTaskStatus(taskStatus);
-                Common.Utils.Tracer.Trace("<<<");
-
-                // Stop measure
-                telemetry.WriteStop(eventName, new TelemetryPair<bool, string>(updateStatus, _updater.Status.ToString()));
-
-                // The deferral is completed only on success; an exception skips this line.
-                _deferral.Complete();
+                catch (Exception ex)
+                {
+                    Common.Utils.Tracer.Trace(ex.ToString(), TRACE_ZONE.GENERAL_ERROR);
+                }
+                finally
+                {
+                    // The deferral is completed whether the steps above succeed or throw.
+                    _deferral.Complete();
+                }
             }
 
         }

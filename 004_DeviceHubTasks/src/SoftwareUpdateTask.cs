@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading.Tasks;
 using Windows.ApplicationModel;
 using Windows.ApplicationModel.Background;
@@ -28,10 +29,17 @@ namespace DeviceHub.Tasks
             CheckForAppUpdates().Wait();
 
             // Setup our background task to run after a system service update
+            string afterUpdateName = taskInstance.Task.Name.EndsWith("AfterUpdate", StringComparison.Ordinal)
+                ? taskInstance.Task.Name
+                : taskInstance.Task.Name + "AfterUpdate";
+            if (BackgroundTaskRegistration.AllTasks.Values.Any(t => t.Name == afterUpdateName))
+            {
+                return;
+            }
             var builder = new BackgroundTaskBuilder
             {
-                Name = taskInstance.Task.Name + "AfterUpdate",
-                TaskEntryPoint = taskInstance.Task.Name,
+                Name = afterUpdateName,
+                TaskEntryPoint = typeof(SoftwareUpdateTask).FullName,
             };
             // Registers this task again under its name plus "AfterUpdate", so another run follows
             // each servicing completion.

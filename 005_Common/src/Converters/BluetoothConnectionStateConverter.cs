@@ -11,9 +11,9 @@ namespace Common.Converters
   {
     public object Convert(object value, Type targetType, object parameter, string language)
     {
-        // A string input is parsed as a BDS_* token; anything else is taken to be a
+        // A string (or null) input is parsed as a BDS_* token; anything else is taken to be a
         // BluetoothDeviceState value.
-        if (value is string)
+        if (value is string || value == null)
         {
             return ConvertFromString(value, targetType, parameter, language);
         }

@@ -163,7 +163,7 @@ namespace DeviceHub.Tests
             Assert.True(SettingsFactory.ForDevice(address).IsMutedManually);
             Assert.Contains(Write(address, "00"), printed);
             Assert.Contains(printed, l => l.StartsWith("tile: " + address + " updated: ") && l.Contains("_Muted_"));
-            Assert.Contains("\"NLDevicehubAlertofftagText\"", Shown(printed, "AppBarMuteButton", 1));
+            Assert.Contains("\"NLPreciousPlayAlarmOnTagOptionText\"", Shown(printed, "AppBarMuteButton", 1));
 
             printed = Session(address, "tap AppBarMuteButton", Printed(Write(address, "02")));
             Assert.False(SettingsFactory.ForDevice(address).IsMutedManually);

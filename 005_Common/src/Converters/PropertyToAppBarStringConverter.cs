@@ -37,8 +37,8 @@ namespace Common.Converters
             bool bMuted = (bool) value;
 
             // Each label names the action the button will take, not the current state.
-            return bMuted ? LocalizationManager.GetString("NLDevicehubAlertofftagText") :
-                            LocalizationManager.GetString("NLPreciousPlayAlarmOnTagOptionText");
+            return bMuted ? LocalizationManager.GetString("NLPreciousPlayAlarmOnTagOptionText") :
+                            LocalizationManager.GetString("NLDevicehubAlertofftagText");
           }
         // Unlike the icon converter, this one also handles Notifications, so the label and icon
         // sets are not the same.

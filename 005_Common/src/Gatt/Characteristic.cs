@@ -479,9 +479,9 @@ namespace Common.Gatt
 
         public static T ValueOf(GattValueChangedEventArgs e)
         {
-            // The notification payload's first byte is boxed as a byte, so unboxing to T succeeds
-            // only when T is byte. For int or bool this cast throws InvalidCastException.
-            return (T)(object)DataReader.FromBuffer(e.CharacteristicValue).ReadByte();
+            // The notification payload is converted as in GetValue; for int or bool only its
+            // first byte is used.
+            return GetValue(e.CharacteristicValue);
         }
     }
 }

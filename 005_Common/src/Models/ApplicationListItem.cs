@@ -62,6 +62,7 @@ namespace Common.Models
             set
             {
                 _applicationIconPath = value;
+                _applicationIcon = null;
                 OnPropertyChanged("ApplicationIconPath");
                 // ApplicationIcon is derived from the path, so bindings on it are told to re-read.
                 OnPropertyChanged("ApplicationIcon");

@@ -77,9 +77,9 @@ namespace Common.Models
                     _rssi = value;
                     var rssiReceived = DateTime.UtcNow;
                     // Order matters: the elapsed span is taken against the previous reading before
-                    // the timestamp is replaced. As written this is previous minus current, so the
-                    // span comes out zero or negative, e.g. readings 3 s apart give -00:00:03.
-                    RssiTimeSpan = _rssiReceived - rssiReceived;
+                    // the timestamp is replaced. This is current minus previous, so the span is
+                    // zero or positive, e.g. readings 3 s apart give 00:00:03.
+                    RssiTimeSpan = rssiReceived - _rssiReceived;
                     _rssiReceived = rssiReceived;
                     OnPropertyChanged("Rssi");
                 }
@@ -563,18 +563,24 @@ namespace Common.Models
 
         public static bool IsDisconnecting(UInt64 bluetoothAddress)
         {
-            return Disconnecting.Any(i => i == bluetoothAddress);
+            lock (Disconnecting)
+            {
+                return Disconnecting.Any(i => i == bluetoothAddress);
+            }
         }
 
         public static void SetDisconnecting(UInt64 bluetoothAddress, bool value)
         {
-            if (value)
+            lock (Disconnecting)
             {
-                Disconnecting.Add(bluetoothAddress);
-            }
-            else
-            {
-                Disconnecting.Remove(bluetoothAddress);
+                if (value)
+                {
+                    Disconnecting.Add(bluetoothAddress);
+                }
+                else
+                {
+                    Disconnecting.Remove(bluetoothAddress);
+                }
             }
         }
         #endregion

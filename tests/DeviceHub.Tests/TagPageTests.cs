@@ -189,6 +189,23 @@ namespace DeviceHub.Tests
         }
 
         [Fact]
+        public void OnWindows10ATagThatFailedToConnectConnectsOnceInReach()
+        {
+            const ulong address = 0x001A7D00010D;
+            Write(@"registry\SOFTWARE\OEM\Nokia\DeviceHub\IsWin10", "1");
+            Write(Devices + "tag" + address.ToString("X12"), "eventname|btdeviceevent\nname|Nokia Treasure Tag\nbtaddress|00:1A:7D:00:01:0D\nstate|BDS_PAIRED\n");
+
+            // Out of reach, the connection fails; in reach, the tag connects when asked again.
+            Func<bool> idle = () => !OnScreen<TreasureTagPage>().ViewModel.TreasureTagDevice.IsBusy;
+            var printed = Session(address, TagSetUp(), Until(idle), "tap UserControl.ConnectButton", Until(idle),
+                (Action)(() => Tag(address, "BDS_PAIRED")),
+                Until(() => Common.Gatt.Connection.ForAddress(address).IsConnected),
+                "tap UserControl.ConnectButton", Printed("bt: connect " + address.ToString("X12")));
+
+            Assert.Contains("bt: connect " + address.ToString("X12"), printed);
+        }
+
+        [Fact]
         public void ChoosingTheReminderIconSavesItAndUpdatesTheTile()
         {
             const ulong address = 0x001A7D000104;

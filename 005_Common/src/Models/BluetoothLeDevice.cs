@@ -106,7 +106,7 @@ namespace Common.Models
                     if (isWin10)
                     {
                         // Consent is only evaluated for a live connection with a device that the
-                        // settings do not already mark as Connected; otherwise IsBusy stays true
+                        // settings do not already mark as Connected; otherwise IsBusy is cleared
                         // and nothing is reported.
                         if (connection.IsConnected
                             &&
@@ -138,6 +138,10 @@ namespace Common.Models
                             {
                                 this.IsUserConsentMissing = true;
                             }
+                        }
+                        else
+                        {
+                            this.IsBusy = false;
                         }
                     }
                     else

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace DeviceHub.Tests
 {
-    /// <summary>The library's text formats: service events, the service configuration, class of device, toast arguments.</summary>
+    /// <summary>The library's text formats: service events, the service configuration, class of device, toast arguments, NFC tags.</summary>
     public class ParsingTests : PhoneTest
     {
         [Fact]
@@ -73,6 +73,13 @@ namespace DeviceHub.Tests
             Assert.Empty(forbidden.Item2);
 
             Assert.False(Helper.ContainsOnlyAllowedToastArgumentCharacters("  "));
+        }
+
+        [Fact]
+        public void NfcTagSkipsAPairWithoutValueAndRefusesASerialThatIsNoNumber()
+        {
+            Assert.Equal(123456789UL, NfcDevice.CreateFromUri(new Uri("nokia-accessories:?p=dt910;sn=123456789;")).BluetoothAddress);
+            Assert.Null(NfcDevice.CreateFromUri(new Uri("nokia-accessories:?p=dt910;sn=12ab")));
         }
 
         [Fact]

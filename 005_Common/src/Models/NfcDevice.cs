@@ -86,9 +86,11 @@ namespace Common.Models
 
             foreach (string kv in kvs)
             {
-                // A pair with no '=' makes s_bt[1] throw IndexOutOfRangeException; an extra '='
-                // drops everything after the second part.
+                // A pair with no '=' is skipped; an extra '=' drops everything after the second
+                // part.
                 string[] s_bt = kv.Split('=');
+                if (s_bt.Length < 2)
+                    continue;
 
                 string k = s_bt[0];
                 string v = s_bt[1];
@@ -109,13 +111,17 @@ namespace Common.Models
             // validate query
             if (!string.IsNullOrEmpty(prod) && !string.IsNullOrEmpty(sn))
             {
-                // Convert.ToUInt64 throws FormatException or OverflowException when the serial is
-                // not a base-10 number that fits in 64 bits.
+                // The tag is rejected when the serial is not a base-10 number that fits in 64
+                // bits.
+                ulong serial;
+                if (!ulong.TryParse(sn, out serial))
+                    return null;
+
                 var newProperties = new Dictionary<string, string>
                 {
                     {"name", ConvertAccessoryName(prod)},
                     {"nfcserialnumber", sn},
-					{"btaddress", Convert.ToUInt64(sn).ToString()}
+					{"btaddress", serial.ToString()}
                 };
 
                 return new NfcDevice(newProperties);

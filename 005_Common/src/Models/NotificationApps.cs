@@ -349,7 +349,7 @@ namespace Common.Models
       {
         ApplicationDataContainer localSettings = ApplicationData.Current.LocalSettings;
         ApplicationDataContainer container = localSettings.CreateContainer(ContainerName, ApplicationDataCreateDisposition.Always);
-        string str = (string) container.Values[ActiveApps];
+        string str = (string) container.Values[ActiveApps] ?? string.Empty;
         guids = ((IEnumerable<string>) str.Split(new char[1]{ '#' }, StringSplitOptions.RemoveEmptyEntries)).ToList<string>();
       }
       foreach (string guid in (IEnumerable<string>) guids)

@@ -42,8 +42,13 @@ namespace Common.TreasureTag.QuietZone
             Tracer.Trace("", TRACE_ZONE.ALL);
             // Guards against attaching the Completed handler twice, which would raise
             // TaskCompleted twice per run.
-            if (_wifiTaskRegistration == null)
+            if (_wifiTaskRegistration == null || !BackgroundTaskRegistration.AllTasks.ContainsKey(_wifiTaskRegistration.TaskId))
             {
+                if (_wifiTaskRegistration != null)
+                {
+                    _wifiTaskRegistration.Completed -= WifiTaskCompleted;
+                    _wifiTaskRegistration = null;
+                }
                 // Matches by name only; the first registration with WiFiBackGroundTaskName wins.
                 foreach (var task in BackgroundTaskRegistration.AllTasks)
                 {

@@ -144,7 +144,7 @@ namespace Common.TreasureTag
             IsBusy = true;
             //set the flag to indicate a connect is not allowd on the gatt online device when an unpair is in progress
             //this is to prevent an immediate RegistrationComplete after an Unpair
-            SetDisconnecting(BluetoothAddress, false);
+            SetDisconnecting(BluetoothAddress, true);
 
             TagAlertHelper.EnableTagToasts(this.BluetoothAddress, false);
 

@@ -47,9 +47,9 @@ namespace Common.TreasureTag
             // A nickname wins over the stored name; an empty nickname counts as unset.
             var name = string.IsNullOrEmpty(settings.NickName) ? settings.Name : settings.NickName;
 
-            // Falls back to the paired-device name; throws if no paired device has this address.
+            // Falls back to the paired-device name when a paired device has this address.
             if (string.IsNullOrEmpty(name))
-                name = Helper.PairedDevices.FirstOrDefault(i => i.BluetoothAddress == BluetoothAddress).Name;
+                name = Helper.PairedDevices.FirstOrDefault(i => i.BluetoothAddress == BluetoothAddress)?.Name ?? name;
 
             var tileContent = new TileContent(name, elementTilePath);
 

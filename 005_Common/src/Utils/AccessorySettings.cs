@@ -151,8 +151,8 @@ namespace Common.Utils
                 foreach (var item in composite)
                 {
                     // Only keys present in the stored defaults are tracked. A value never stored
-                    // comes back from Get as null.
-                    _currentSettings.Add(item.Key, Get(item.Key,null));
+                    // comes back from Get as its stored default.
+                    _currentSettings.Add(item.Key, Get(item.Key, item.Value));
                 }
             }
             // This is re-read from the container, so on first run it is a separate object from

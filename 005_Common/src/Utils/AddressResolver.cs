@@ -26,7 +26,14 @@ namespace Common.Utils
             {
                 while (!_queue.IsCompleted)
                 {
-                    await DoFetch();
+                    try
+                    {
+                        await DoFetch();
+                    }
+                    catch (Exception ex)
+                    {
+                        Tracer.Trace("Address lookup failed: " + ex.Message);
+                    }
                 }
             });
         }

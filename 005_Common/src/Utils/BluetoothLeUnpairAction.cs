@@ -20,6 +20,7 @@ namespace Common.Utils
     Connection _connection;
     bool _forceConnectDone;
     bool _waitForService;
+    bool _resetSent;
     Windows.UI.Xaml.DispatcherTimer _forceUnpairTimer;
 
     public BluetoothLeUnpairAction(Guid serviceGuid, Guid chararacteristicGuid, UInt64 bluetoothAddress)
@@ -59,6 +60,7 @@ namespace Common.Utils
     {
       // Reset retry counter
       _connectRetryCount = 0;
+      _resetSent = false;
 
       // Send firmware reset command
       _connection = Connection.ForAddress(_bluetoothAddress);
@@ -67,9 +69,9 @@ namespace Common.Utils
       var success = await _connection.Connect();
       if (!success)
       {
-        // A failed connect reports completion here, yet the method still goes on to start the
-        // timer, so a mismatch may also be reported later.
+        // A failed connect reports completion here and stops, so no timer is started.
         if (UnpairCompletedAction != null) UnpairCompletedAction();
+        return;
       }
 
       if (_connection.IsConnected)
@@ -117,6 +119,8 @@ namespace Common.Utils
 
     private async Task SendFirmwareReset()
     {
+      if (_resetSent) return;
+      _resetSent = true;
       _forceUnpairTimer.Stop();
       // Unsubscribing first keeps later connection changes from sending the reset a second time.
       _connection.PropertyChanged -= OnConnectionPropertyChanged;

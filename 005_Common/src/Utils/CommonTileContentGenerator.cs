@@ -27,9 +27,9 @@ namespace Common.Utils
             if (string.IsNullOrEmpty(title))
             {
                 // Reached only when both nickname and stored name are empty; FirstOrDefault
-                // returns null when no paired device has this address, so the address must be
-                // paired.
-                title = Helper.PairedDevices.FirstOrDefault(i => i.BluetoothAddress == BluetoothAddress).DisplayName;
+                // returns null when no paired device has this address, and the title is then
+                // left empty.
+                title = Helper.PairedDevices.FirstOrDefault(i => i.BluetoothAddress == BluetoothAddress)?.DisplayName ?? string.Empty;
             }
 
             TileContent content = new TileContent(title, ImageUri);

@@ -121,7 +121,7 @@ namespace Common.Utils
 
             if ( String.IsNullOrWhiteSpace( elementPath ) == false )
             {
-                await EmbedElement( targetFile, elementPath, typeof( LeftSideImageElement ), isConnected );
+                await EmbedElement( targetFile, elementPath, typeof( LeftSideImageElement ), !isConnected );
             }
 
             // Each case sets elementPath, including clearing it, so the left element's path is not

@@ -15,7 +15,7 @@ namespace Common.Models
 {
   public class NotificationApps : global::Utils.NotifyPropertyChanged
   {
-    private static readonly string[] AppBlacklist = new string[13]{ "{5b04b775-356b-4aa0-aaf8-6491ffea560a}", "{5b04b775-356b-4aa0-aaf8-6491ffea5646}", "{5b04b775-356b-4aa0-aaf8-6491ffea568c}", "{2c89d909-7691-4d36-a53d-b5fd425a0c19}", "{5b04b775-356b-4aa0-aaf8-6491ffea5683}", "{5b04b775-356b-4aa0-aaf8-6491ffea564d}", "{5b04b775-356b-4aa0-aaf8-6491ffea5615}", "{5b04b775-356b-4aa0-aaf8-6491ffea5633}", "nokiacorporation.nokiatreasuretag_6d0q6r3z979nw", "{5b04b775-356b-4aa0-aaf8-6491ffea5686}", "{5b04b775-356b-4aa0-aaf8-6491ffea561b}", "{5b04b775-356b-4aa0-aaf8-6491ffea5660}", "{5b04b775-356b-4aa0-aaf8-6491ffea561e}" };
+    private static readonly string[] AppBlacklist = new[] { "{5b04b775-356b-4aa0-aaf8-6491ffea560a}", "{5b04b775-356b-4aa0-aaf8-6491ffea5646}", "{5b04b775-356b-4aa0-aaf8-6491ffea568c}", "{2c89d909-7691-4d36-a53d-b5fd425a0c19}", "{5b04b775-356b-4aa0-aaf8-6491ffea5683}", "{5b04b775-356b-4aa0-aaf8-6491ffea564d}", "{5b04b775-356b-4aa0-aaf8-6491ffea5615}", "{5b04b775-356b-4aa0-aaf8-6491ffea5633}", "nokiacorporation.nokiatreasuretag_6d0q6r3z979nw", "{5b04b775-356b-4aa0-aaf8-6491ffea5686}", "{5b04b775-356b-4aa0-aaf8-6491ffea561b}", "{5b04b775-356b-4aa0-aaf8-6491ffea5660}", "{5b04b775-356b-4aa0-aaf8-6491ffea561e}" };
     private const string ContainerName = "NotificationApps";
     private const string ActiveApps = "ActiveApps";
     private const string AppIconFolderName = "AppIcons";
@@ -36,7 +36,7 @@ namespace Common.Models
       if (rpc == null)
         throw new ArgumentNullException("rpc");
       this.Collection = new ObservableCollection<ApplicationItem>();
-      this.Collection.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.Collection_CollectionChanged);
+      this.Collection.CollectionChanged += this.Collection_CollectionChanged;
       this.UiCollection = new ObservableCollection<ApplicationItem>();
       this._rpc = rpc;
       this._bluetoothAddress = bluetoothAddress;
@@ -53,7 +53,7 @@ namespace Common.Models
     public void Dispose()
     {
       if (this.Collection != null)
-        this.Collection.CollectionChanged -= new System.Collections.Specialized.NotifyCollectionChangedEventHandler(this.Collection_CollectionChanged);
+        this.Collection.CollectionChanged -= this.Collection_CollectionChanged;
       this.CollectionChanged = null;
     }
 
@@ -61,7 +61,7 @@ namespace Common.Models
     {
       // UiCollection always mirrors at most the first 8 entries of Collection. It is rebuilt from
       // scratch on every change.
-      List<ApplicationItem> list = this.Collection.Take<ApplicationItem>(8).ToList<ApplicationItem>();
+      List<ApplicationItem> list = this.Collection.Take(8).ToList();
       this.UiCollection.Clear();
       foreach (ApplicationItem applicationItem in list)
         this.UiCollection.Add(applicationItem);
@@ -85,7 +85,7 @@ namespace Common.Models
           string registryId = AccessoryManager.RegisterAccessoryApp();
           Tracer.Trace("registry id=" + registryId, TRACE_ZONE.ALL);
           bool userConsent = AccessoryManager.GetUserConsent();
-          Tracer.Trace("user consent=" + (object) userConsent, TRACE_ZONE.ALL);
+          Tracer.Trace("user consent=" + userConsent, TRACE_ZONE.ALL);
           if (userConsent)
           {
             // The app list is built on the thread pool, away from the UI thread.
@@ -133,7 +133,7 @@ namespace Common.Models
     /// </summary>
     public void UpdateCollection(IList<ApplicationItem> items)
     {
-      foreach (ApplicationItem applicationItem in (IEnumerable<ApplicationItem>) items)
+      foreach (ApplicationItem applicationItem in items)
         this.Collection.Add(applicationItem);
       this.PersistCollection();
     }
@@ -153,16 +153,16 @@ namespace Common.Models
         NotificationApps._appNameCache = input.ToDictionary("=", "|");
       }
       else
-        NotificationApps._appNameCache = (IDictionary<string, string>) new Dictionary<string, string>();
+        NotificationApps._appNameCache = new Dictionary<string, string>();
     }
 
     private static void GetAppProductId()
     {
       Tracer.Trace(">>>", TRACE_ZONE.ALL);
       RPCInterface rpcInterface = new RPCInterface();
-      int num1 = rpcInterface.Open(false);
-      Tracer.Trace("rpc open=" + (object) num1, TRACE_ZONE.ALL);
-      if (num1 != 0)
+      int openResult = rpcInterface.Open(false);
+      Tracer.Trace("rpc open=" + openResult, TRACE_ZONE.ALL);
+      if (openResult != 0)
       {
         Tracer.Trace("failed to open rpc", TRACE_ZONE.ERROR);
         return;
@@ -174,8 +174,8 @@ namespace Common.Models
       }
       else
       {
-        List<string> list = ((IEnumerable<string>) allApps.Split('#')).ToList<string>();
-        foreach (AppNotificationInfo appNotificationInfo in (IEnumerable<AppNotificationInfo>) NotificationApps._cachedResult)
+        List<string> list = allApps.Split('#').ToList();
+        foreach (AppNotificationInfo appNotificationInfo in NotificationApps._cachedResult)
         {
           Tracer.Trace("id=" + appNotificationInfo.Id, TRACE_ZONE.ALL);
           // Ids starting with "{" are kept. For any other id, the text before its first "_" is
@@ -200,8 +200,8 @@ namespace Common.Models
             }
           }
         }
-        int num2 = rpcInterface.Close();
-        Tracer.Trace("rpc close=" + (object) num2, TRACE_ZONE.ALL);
+        int closeResult = rpcInterface.Close();
+        Tracer.Trace("rpc close=" + closeResult, TRACE_ZONE.ALL);
         Tracer.Trace("<<<", TRACE_ZONE.ALL);
       }
     }
@@ -212,9 +212,9 @@ namespace Common.Models
       {
         // The list is built only once per process and shared by every instance. Blacklisted ids
         // are dropped and the rest sorted by name, then favourites are moved to the front.
-        NotificationApps._cachedResult = (IList<AppNotificationInfo>) AccessoryManager.GetApps().Values.Where<AppNotificationInfo>((Func<AppNotificationInfo, bool>) (app => !((IEnumerable<string>) NotificationApps.AppBlacklist).Any<string>((Func<string, bool>) (filter => filter.Equals(app.Id))))).OrderBy<AppNotificationInfo, string>((Func<AppNotificationInfo, string>) (app => app.Name)).ToList<AppNotificationInfo>();
-        List<AppNotificationInfo> list1 = ((IEnumerable<AppNotificationInfo>) NotificationApps._cachedResult).Where<AppNotificationInfo>((Func<AppNotificationInfo, bool>) (app => app.Name == "Phone")).ToList<AppNotificationInfo>();
-        foreach (AppNotificationInfo appNotificationInfo in list1)
+        NotificationApps._cachedResult = AccessoryManager.GetApps().Values.Where(app => !NotificationApps.AppBlacklist.Any(filter => filter.Equals(app.Id))).OrderBy(app => app.Name).ToList();
+        List<AppNotificationInfo> phoneApps = NotificationApps._cachedResult.Where(app => app.Name == "Phone").ToList();
+        foreach (AppNotificationInfo appNotificationInfo in phoneApps)
         {
           Tracer.Trace("phone app=" + appNotificationInfo.Name + ", " + appNotificationInfo.Id, TRACE_ZONE.ALL);
           // Phone goes to index 0, then Messaging and Messaging+ to 1, then mail apps to 2, so the
@@ -224,15 +224,15 @@ namespace Common.Models
           NotificationApps._cachedResult.Remove(appNotificationInfo);
           NotificationApps._cachedResult.Insert(0, appNotificationInfo);
         }
-        List<AppNotificationInfo> list2 = ((IEnumerable<AppNotificationInfo>) NotificationApps._cachedResult).Where<AppNotificationInfo>((Func<AppNotificationInfo, bool>) (app => app.Name.Equals("Messaging"))).ToList<AppNotificationInfo>();
-        foreach (AppNotificationInfo appNotificationInfo in list2)
+        List<AppNotificationInfo> messagingApps = NotificationApps._cachedResult.Where(app => app.Name.Equals("Messaging")).ToList();
+        foreach (AppNotificationInfo appNotificationInfo in messagingApps)
         {
           Tracer.Trace("message app=" + appNotificationInfo.Name + ", " + appNotificationInfo.Id, TRACE_ZONE.ALL);
           NotificationApps._cachedResult.Remove(appNotificationInfo);
           NotificationApps._cachedResult.Insert(1, appNotificationInfo);
         }
-        List<AppNotificationInfo> list3 = ((IEnumerable<AppNotificationInfo>) NotificationApps._cachedResult).Where<AppNotificationInfo>((Func<AppNotificationInfo, bool>) (app => app.Name.Equals("Messaging+"))).ToList<AppNotificationInfo>();
-        foreach (AppNotificationInfo appNotificationInfo in list3)
+        List<AppNotificationInfo> messagingPlusApps = NotificationApps._cachedResult.Where(app => app.Name.Equals("Messaging+")).ToList();
+        foreach (AppNotificationInfo appNotificationInfo in messagingPlusApps)
         {
           Tracer.Trace("message+ app=" + appNotificationInfo.Name + ", " + appNotificationInfo.Id, TRACE_ZONE.ALL);
           NotificationApps._cachedResult.Remove(appNotificationInfo);
@@ -242,21 +242,21 @@ namespace Common.Models
         }
         // An app counts as mail if its name contains "Mail" or its lower-cased id contains
         // "windowscommunicationsapps".
-        List<AppNotificationInfo> list4 = ((IEnumerable<AppNotificationInfo>) NotificationApps._cachedResult).Where<AppNotificationInfo>((Func<AppNotificationInfo, bool>) (app =>
+        List<AppNotificationInfo> mailApps = NotificationApps._cachedResult.Where(app =>
         {
           string lower = app.Id.ToLower();
           if (!app.Name.Contains("Mail"))
             return lower.Contains("windowscommunicationsapps");
           return true;
-        })).ToList<AppNotificationInfo>();
-        foreach (AppNotificationInfo appNotificationInfo in list4)
+        }).ToList();
+        foreach (AppNotificationInfo appNotificationInfo in mailApps)
         {
           Tracer.Trace("mail app=" + appNotificationInfo.Name + ", " + appNotificationInfo.Id, TRACE_ZONE.ALL);
           NotificationApps._cachedResult.Remove(appNotificationInfo);
           NotificationApps._cachedResult.Insert(2, appNotificationInfo);
         }
         // When no mail app is installed, a fixed Mail entry still takes index 2.
-        if (list4.Count == 0)
+        if (mailApps.Count == 0)
           NotificationApps._cachedResult.Insert(2, new AppNotificationInfo("{5b04b775-356b-4aa0-aaf8-6491ffea5614}", "Mail"));
         // This must run after sorting, because it rewrites the Id of cached entries in place.
         NotificationApps.GetAppProductId();
@@ -268,10 +268,10 @@ namespace Common.Models
     {
       // The saved name cache is checked first, ignoring case. After that, ids in the app list are
       // matched exactly. An empty string means the id is unknown.
-      KeyValuePair<string, string> keyValuePair = NotificationApps._appNameCache.FirstOrDefault<KeyValuePair<string, string>>((Func<KeyValuePair<string, string>, bool>) (i => i.Key.Equals(guid, StringComparison.CurrentCultureIgnoreCase)));
+      KeyValuePair<string, string> keyValuePair = NotificationApps._appNameCache.FirstOrDefault(i => i.Key.Equals(guid, StringComparison.CurrentCultureIgnoreCase));
       if (!string.IsNullOrEmpty(keyValuePair.Value))
         return keyValuePair.Value;
-      AppNotificationInfo appNotificationInfo = NotificationApps.GetAllNotificationApps().FirstOrDefault<AppNotificationInfo>((Func<AppNotificationInfo, bool>) (i => i.Id == guid));
+      AppNotificationInfo appNotificationInfo = NotificationApps.GetAllNotificationApps().FirstOrDefault(i => i.Id == guid);
       if (appNotificationInfo != null)
         return appNotificationInfo.Name;
       Tracer.Trace("Could not find appliation name for guid " + guid, TRACE_ZONE.ALL);
@@ -350,9 +350,9 @@ namespace Common.Models
         ApplicationDataContainer localSettings = ApplicationData.Current.LocalSettings;
         ApplicationDataContainer container = localSettings.CreateContainer(ContainerName, ApplicationDataCreateDisposition.Always);
         string str = (string) container.Values[ActiveApps] ?? string.Empty;
-        guids = ((IEnumerable<string>) str.Split(new char[1]{ '#' }, StringSplitOptions.RemoveEmptyEntries)).ToList<string>();
+        guids = str.Split(new[] { '#' }, StringSplitOptions.RemoveEmptyEntries).ToList();
       }
-      foreach (string guid in (IEnumerable<string>) guids)
+      foreach (string guid in guids)
       {
         ApplicationItem applicationItem = new ApplicationItem(guid, NotificationApps.GetAppName(guid));
         // Each Add raises Collection_CollectionChanged, so UiCollection is rebuilt once per guid.
@@ -369,7 +369,7 @@ namespace Common.Models
       // Guids are joined with '#' and no trailing separator, so [a, b, c] gives "a#b#c" and an
       // empty collection gives "". InitializeCollection reads this same format back.
       string data = string.Empty;
-      foreach (ApplicationItem applicationItem in (Collection<ApplicationItem>) this.Collection)
+      foreach (ApplicationItem applicationItem in this.Collection)
       {
         data += applicationItem.Guid;
         if (this.Collection.IndexOf(applicationItem) < this.Collection.Count - 1)
@@ -378,7 +378,7 @@ namespace Common.Models
       // The accessory is updated before the local copy is saved.
       this._rpc.SetAppNotify(this._bluetoothAddress, data);
       ApplicationDataContainer localSettings = ApplicationData.Current.LocalSettings;
-      localSettings.CreateContainer(ContainerName, ApplicationDataCreateDisposition.Always).Values[ActiveApps] = (object) data;
+      localSettings.CreateContainer(ContainerName, ApplicationDataCreateDisposition.Always).Values[ActiveApps] = data;
       Action collectionChanged = this.CollectionChanged;
       if (collectionChanged == null)
         return;

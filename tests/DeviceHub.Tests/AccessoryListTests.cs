@@ -5,7 +5,7 @@ using Xunit;
 namespace DeviceHub.Tests
 {
     /// <summary>
-    /// The accessory list and each accessory's page (issue 6), used as a person uses them: the app started on device
+    /// The accessory list and each accessory's page, used as a person uses them: the app started on device
     /// files, typed commands, and what it prints. The headset is BH-121 (00:1a:7d:da:71:13, tile id 113780617491).
     /// </summary>
     public class AccessoryListTests : AppTest

@@ -4,7 +4,7 @@ using Xunit;
 namespace DeviceHub.Tests
 {
     /// <summary>
-    /// Starting the app from toasts, tiles and links (issue 10): the app started from the command line with the
+    /// Starting the app from toasts, tiles and links: the app started from the command line with the
     /// arguments the phone passes (App hands them to NavigationController.ProcessAppActivationArguments), and the page
     /// it opens or what it prints. The headset is BH-121 (00:1a:7d:da:71:13, tile id 113780617491).
     /// </summary>

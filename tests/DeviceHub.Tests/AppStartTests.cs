@@ -54,7 +54,7 @@ namespace DeviceHub.Tests
         protected static string List(string screen) => screen.Split('\n').First(line => line.TrimStart().StartsWith("PairedDevicesList  "));
     }
 
-    /// <summary>The app's start (issue 5): the first start shows the first-time pages, a later one the accessories.</summary>
+    /// <summary>The app's start: the first start shows the first-time pages, a later one the accessories.</summary>
     public class AppStartTests : AppTest
     {
         [Fact]

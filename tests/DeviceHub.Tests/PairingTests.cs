@@ -13,7 +13,7 @@ using Xunit;
 namespace DeviceHub.Tests
 {
     /// <summary>
-    /// Adding an accessory, pairing and first-time setup (issue 7), played as a person plays the phone: the service's
+    /// Adding an accessory, pairing and first-time setup, played as a person plays the phone: the service's
     /// configuration naming the accessories it knows, the accessories in the radio's reach (bt/inrange.txt) and their
     /// answers to pairing (bt/pairing.txt), the app started, typed commands, and what it prints and writes.
     /// </summary>

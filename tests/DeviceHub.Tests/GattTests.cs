@@ -55,7 +55,7 @@ namespace DeviceHub.Tests
         public async Task ConnectionAndCharacteristicFailures()
         {
             var absent = Connection.ForAddress(0x001a7d0000b2);
-            Assert.True(await absent.Connect());
+            Assert.False(await absent.Connect());
             Assert.Null(absent.Device);
             Assert.False(absent.IsConnected);
 

@@ -110,7 +110,7 @@ namespace Common.Gatt
                 }
 
                 // The status handler and _monitor are set up only when a device was found. A null
-                // result from the lookup still returns true.
+                // result from the lookup returns false.
                 if (Device != null)
                 {
                     this.IsConnected = this.Device.ConnectionStatus == BluetoothConnectionStatus.Connected;
@@ -215,7 +215,7 @@ namespace Common.Gatt
 
             Tracer.Trace("<<<");
 
-            return true;
+            return Device != null;
         }
 
         public void ResetErrorState()

@@ -238,11 +238,16 @@ namespace DeviceHub.Tests
             // The install notification's "updaterequired" opens the page and leaves its state as it is (the button is not enabled).
             Session(new[] { "dh-firmware-update:?address=SN24" }, Until(() => OnScreen<FirmwareUpdatePage>()?.Device != null), seen());
             Session(new[] { "updateaction|dock|SN24" }, Until(ButtonReady), seen());
+            // The package's update is mandatory from here on.
+            var versionsInf = PhoneRoot.Map(Firmware + "versions.inf");
+            File.WriteAllText(versionsInf, File.ReadAllText(versionsInf).Replace("updatetype|0", "updatetype|1"));
             var toast = Session(new[] { "{type=toast,target=updatepage,targetparameter=||Dock}" }, Until(ButtonReady), seen(), "screen");
             var finished = Session(new[] { "updateactionfinished|dock|SN24" }, Until(AlmostDone), "screen");
 
             Assert.Equal(new[] { "SN24", "SN24", "SN24" }, opened);
             Assert.Contains("\"NLNokiaDeviceHubUpdateButtonText\"  enabled  visible", Shown(toast, "Button"));
+            Assert.EndsWith("visible", Shown(toast, "ImportantHeaderText"));
+            Assert.Contains("\"NLNokiaDeviceHubImportantFwUpdateDescText\"", Shown(toast, "StatusRow1Text"));
             Assert.Equal("page: DeviceHub.App.Pages.FirmwareUpdatePage", Page(finished));
             Assert.Contains("\"NLNokiaDeviceHubUpdatePleasePowerCycleText\"", Shown(finished, "StatusRow1Text"));
         }

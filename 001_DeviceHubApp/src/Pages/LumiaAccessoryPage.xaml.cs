@@ -165,7 +165,8 @@ namespace DeviceHub.App.Pages
             if (null != _device)
             {
                 _settings = SettingsFactory.ForDevice(_device.BluetoothAddress);
-                // Settings for this address are reset to defaults on every arrival at the page.
+                // The first arrival fixes the current values as this address's defaults; later
+                // arrivals change nothing.
                 _settings.ResetDefaultSettings();
 
                 this.DataContext = _device;

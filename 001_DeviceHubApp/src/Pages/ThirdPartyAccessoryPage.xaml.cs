@@ -135,8 +135,8 @@ namespace DeviceHub.App.Pages
             var navigationParams = e.Parameter as System.Collections.Generic.Dictionary<string, object>;
             _device = navigationParams["device"] as Device;
             _settings = SettingsFactory.ForDevice(_device.BluetoothAddress);
-            // Stored defaults are reset on every arrival at this page, including a return from
-            // MapPage.
+            // The first arrival fixes the current values as this address's defaults; later
+            // arrivals, including a return from MapPage, change nothing.
             _settings.ResetDefaultSettings();
             DataContext = _device;
 

@@ -152,8 +152,8 @@ namespace Common.Models
         }
 
         /// <summary>
-        /// A true result here means the accessory is one of those listed to skip the flow; a null
-        /// device returns true as well.
+        /// A true result here means the accessory is one of those listed with a first-time flow; a
+        /// null device returns true as well.
         /// </summary>
         public static bool IsFirstTimeUseFlowSupported(BaseDevice device)
         {
@@ -164,7 +164,7 @@ namespace Common.Models
                 return true;
             }
 
-            //Accessories that should skip FTU flow
+            //Accessories that have an FTU flow
             if (device.AccessoryId == AccessoryId.WirelessCharger ||
                 device.AccessoryId == AccessoryId.TreasureTag || 
                 device.AccessoryId == AccessoryId.TreasureTagMini || 

@@ -49,7 +49,7 @@ namespace Common.TreasureTag.QuietZone
                     _wifiTaskRegistration.Completed -= WifiTaskCompleted;
                     _wifiTaskRegistration = null;
                 }
-                // Matches by name only; the first registration with WiFiBackGroundTaskName wins.
+                // Matches by name only; the first registration with TaskName_SystemEvent_WiFiChange wins.
                 foreach (var task in BackgroundTaskRegistration.AllTasks)
                 {
                     if (task.Value.Name == WifiHelper.TaskName_SystemEvent_WiFiChange)
